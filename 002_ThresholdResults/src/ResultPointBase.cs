@@ -1,0 +1,44 @@
+namespace ThresholdResults
+{
+  using Autodesk.Revit.DB;
+
+  // This is a simple class that holds one of the coordinates for storage into
+  // the DABase extensible storage and for later processing.
+  public class ResultPointBase : System.IComparable
+  {
+    private XYZ location;
+
+    public ResultPointBase(XYZ point)
+    {
+      this.location = point;
+    }
+
+    public XYZ Location
+    {
+      get { return this.location; }
+      set { this.location = value; }
+    }
+
+    // Checks to see if the values are sorted from low to high.
+    // It has to be a public function using the standard .NET  CompareTo definition.
+    // The IComparable interface had to be added inorder for Arrays.Sort(t); to work.
+    public int CompareTo(object obj)
+    {
+      int returnValue = -1; // Includes case where (Location.Z == ResultPoint.Location.Z)
+
+      ResultPointBase resultPoint = obj as ResultPointBase;
+      if (resultPoint != null)
+      {
+        if (this.Location.IsAlmostEqualTo(resultPoint.Location))
+        {
+          returnValue = 0;
+        }
+      }
+      else
+      {
+        returnValue = 1;
+      }
+      return returnValue;
+    }
+  }
+}

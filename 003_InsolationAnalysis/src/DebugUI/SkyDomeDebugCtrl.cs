@@ -1,0 +1,222 @@
+using System;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Windows.Forms;
+
+namespace InsolationAnalysis.DebugUI
+{
+  /// <summary>
+  /// Draws a circular sky dome split into 72 five-degree sectors around the centre and 18 rings
+  /// from the edge inwards. Each cell holds a colour and a value that is shown in a tooltip.
+  /// </summary>
+  public class SkyDomeDebugCtrl:Control
+  {
+    static readonly double PI = Math.PI;
+    /// <summary>
+    /// Everywhere in this control the 72-wide dimension is indexed first, including through the alt
+    /// parameter of the setters.
+    /// </summary>
+    static readonly int ECO_MASK_ALT_SEGMENTS = 72;
+    static readonly int ECO_MASK_AZI_SEGMENTS = 18;
+
+    Region m_Region;
+    Color[,] ShadingColors = new Color[ECO_MASK_ALT_SEGMENTS, ECO_MASK_AZI_SEGMENTS];
+    float[,] ShadingValues = new float[ECO_MASK_ALT_SEGMENTS, ECO_MASK_AZI_SEGMENTS];
+    Brush[,] ShadingBrushes = new Brush[ECO_MASK_ALT_SEGMENTS, ECO_MASK_AZI_SEGMENTS];
+    GraphicsPath[,] ShadingPaths = new GraphicsPath[ECO_MASK_ALT_SEGMENTS, ECO_MASK_AZI_SEGMENTS];
+    Region[,] ShadingRegions = new Region[ECO_MASK_ALT_SEGMENTS, ECO_MASK_AZI_SEGMENTS];
+    bool[,] HighLightBorder = new bool[ECO_MASK_ALT_SEGMENTS, ECO_MASK_AZI_SEGMENTS];
+    ToolTip m_ToolTip = new ToolTip();
+
+    public SkyDomeDebugCtrl()
+    {
+      // Cells start with random colours and look random until a view sets them.
+      Random rand = new Random();
+      for (int i = 0; i < ECO_MASK_ALT_SEGMENTS; ++i)
+      {
+        for (int j = 0; j < ECO_MASK_AZI_SEGMENTS; ++j)
+        {
+          ShadingColors[i, j] = Color.FromArgb(rand.Next(255), rand.Next(255), rand.Next(255));
+          ShadingBrushes[i, j] = new SolidBrush(ShadingColors[i, j]);
+        }
+      }
+    }
+
+    public void SetSegmentColor(int alt, int azi, Color color)
+    {
+      ShadingColors[alt, azi] = color;
+
+      ShadingBrushes[alt, azi] = new SolidBrush(ShadingColors[alt, azi]);
+    }
+
+    public void SetSegmentValue(int alt, int azi, float value)
+    {
+      ShadingValues[alt, azi] = value;
+    }
+
+    /// <summary>
+    /// The cell regions are created in OnResize, so painting and hit testing depend on a resize
+    /// having happened first.
+    /// </summary>
+    protected override void OnPaint(PaintEventArgs e)
+    {
+      base.OnPaint(e);
+
+      e.Graphics.DrawString("N", new Font("Arial",
+        6, FontStyle.Regular), Brushes.Black, Width / 2 - 5, 0);
+      e.Graphics.DrawString("S", new Font("Arial",
+        6, FontStyle.Regular), Brushes.Black, Width / 2 - 5, Height - 10);
+      e.Graphics.DrawString("W", new Font("Arial",
+        6, FontStyle.Regular), Brushes.Black, 0, Height / 2 - 5);
+      e.Graphics.DrawString("E", new Font("Arial",
+        6, FontStyle.Regular), Brushes.Black, Width - 10, Height / 2 - 5);
+
+      for (int i = 0; i < ECO_MASK_ALT_SEGMENTS; ++i)
+      {
+        for (int j = 0; j < ECO_MASK_AZI_SEGMENTS; ++j)
+        {
+          e.Graphics.FillRegion(ShadingBrushes[i, j],
+            ShadingRegions[i, j]);
+          if (HighLightBorder[i, j])
+          {
+            e.Graphics.DrawPath(Pens.White, ShadingPaths[i, j]);
+          }
+        }
+      }
+
+      // Width is used for the vertical centre too, because OnResize keeps the control square.
+      e.Graphics.FillRectangle(Brushes.Green, Width / 2 - 1, Width / 2 - 1, 2, 2);
+    }
+
+    protected override void OnResize(EventArgs e)
+    {
+      base.OnResize(e);
+      // Setting Height raises OnResize again, so the nested call builds the paths and this call
+      // then rebuilds them.
+      if (Height != Width)
+      {
+        Height = Width;
+      }
+      int totalOfRegion = Width < Height ? Width : Height;
+      // Leaves a 10-pixel margin on each side for the N, S, E and W letters.
+      totalOfRegion -= 20;
+
+      int centerX = Width / 2, centerY = Width / 2;
+      double yStart, yEnd, anglestart, angleend;
+      // This is the ring thickness. With Width 337, totalOfRegion is 317 and each of the 18 rings
+      // is 317/36, about 8.8 pixels.
+      double width = (double)totalOfRegion / ECO_MASK_AZI_SEGMENTS / 2;
+      double height = 2 * PI / ECO_MASK_ALT_SEGMENTS;
+
+      for (int i = 0; i < ECO_MASK_ALT_SEGMENTS; ++i)
+      {
+        // Each sector is 5 degrees wide. The -PI/2 offset puts sector 0 at the top (north), and
+        // because screen y points down, the index grows clockwise towards east.
+        angleend = height * i - PI / 2;
+        anglestart = height * (i + 1) - PI / 2;
+
+        for (int j = 0; j < ECO_MASK_AZI_SEGMENTS; ++j)
+        {
+          // Ring 0 is the outermost and ring 17 reaches the centre. Integer division makes
+          // totalOfRegion / 2 equal 158 when totalOfRegion is 317.
+          yStart = totalOfRegion / 2 - width * (j + 1);
+          yEnd = totalOfRegion / 2 - width * j;
+          // Each cell has four straight edges, so its inner and outer arcs are approximated by
+          // chords.
+          GraphicsPath shadingPath = new GraphicsPath();
+          shadingPath.AddLine((float)(yStart * Math.Cos(angleend) + centerX), (float)(yStart * Math.Sin(angleend) + centerY),
+                              (float)(yEnd * Math.Cos(angleend) + centerX), (float)(yEnd * Math.Sin(angleend) + centerY));
+          shadingPath.AddLine((float)(yEnd * Math.Cos(angleend) + centerX), (float)(yEnd * Math.Sin(angleend) + centerY),
+                              (float)(yEnd * Math.Cos(anglestart) + centerX), (float)(yEnd * Math.Sin(anglestart) + centerY));
+          shadingPath.AddLine((float)(yEnd * Math.Cos(anglestart) + centerX), (float)(yEnd * Math.Sin(anglestart) + centerY),
+                              (float)(yStart * Math.Cos(anglestart) + centerX), (float)(yStart * Math.Sin(anglestart) + centerY));
+          shadingPath.AddLine((float)(yStart * Math.Cos(anglestart) + centerX), (float)(yStart * Math.Sin(anglestart) + centerY),
+                              (float)(yStart * Math.Cos(angleend) + centerX), (float)(yStart * Math.Sin(angleend) + centerY));
+
+          ShadingPaths[i, j] = shadingPath;
+
+          ShadingRegions[i, j] = new Region(shadingPath);
+        }
+      }
+
+
+
+    }
+
+    protected override void OnMouseMove(MouseEventArgs e)
+    {
+      base.OnMouseMove(e);
+
+      Region regionNew = null;
+      double dValue = 0;
+      Graphics g = Graphics.FromHwnd(Handle);
+
+      bool isFound = false;
+      for (int i = 0; i < ECO_MASK_ALT_SEGMENTS; ++i)
+      {
+        for (int j = 0; j < ECO_MASK_AZI_SEGMENTS; ++j)
+        {
+          // Hit testing uses each cell's bounding box rather than its exact shape. Where boxes
+          // overlap, the first matching index wins, and only that cell is highlighted.
+          if (ShadingRegions[i, j].GetBounds(g).Contains(e.Location) && (!isFound))
+          {
+            HighLightBorder[i, j] = true;
+            isFound = true;
+            regionNew = ShadingRegions[i, j];
+            dValue = ShadingValues[i, j];
+          }
+          else
+          {
+            HighLightBorder[i, j] = false;
+          }
+        }
+      }
+
+      if (regionNew != null)
+      {
+        // The tooltip and the repaint change only when the hovered cell changes.
+        if (m_Region != regionNew)
+        {
+          if (m_Region != null)
+          {
+            RectangleF boundOfNewRegion = regionNew.GetBounds(g);
+            RectangleF boundOfOldRegion = m_Region.GetBounds(g);
+            RectangleF boundOfCombined = RectangleF.Union(boundOfNewRegion, boundOfOldRegion);
+            Rectangle boundOfCombinedRect = new Rectangle((int)boundOfCombined.X, (int)boundOfCombined.Y,
+              (int)(boundOfCombined.Width + 0.5), (int)(boundOfCombined.Height + 0.5));
+            // Inflating by 2 pixels covers the white border pen and the rounding of the float
+            // bounds.
+            boundOfCombinedRect.Inflate(2, 2);
+            Invalidate(boundOfCombinedRect, false);
+          }
+          else
+          {
+            Invalidate(regionNew, false);
+          }
+          Update();
+
+          m_ToolTip.Show(dValue.ToString(), this,
+            e.X + 10, e.Y - 20);
+          m_Region = regionNew;
+        }
+      }
+      else
+      {
+        m_ToolTip.Hide(this);
+
+        if (m_Region != null)
+        {
+          RectangleF boundOfOldRegion = m_Region.GetBounds(g);
+          Rectangle boundOfOldRect = new Rectangle((int)boundOfOldRegion.X, (int)boundOfOldRegion.Y,
+              (int)(boundOfOldRegion.Width + 0.5), (int)(boundOfOldRegion.Height + 0.5));
+          boundOfOldRect.Inflate(2, 2);
+          Invalidate(boundOfOldRect, false);
+          Update();
+          m_Region = null;
+        }
+      }
+
+    }
+  }
+
+}

@@ -1,0 +1,54 @@
+using System.Windows.Interop;
+
+using Autodesk.Ecotect.EcotectServices;
+using Autodesk.Ecotect.IfcBase;
+
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Analysis;
+using Autodesk.Revit.DB.Architecture;
+using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.Selection;
+
+namespace InsolationAnalysis
+{
+  /// <summary>
+  /// Values run 0..32 in declaration order. Appending a member keeps the existing numbers, but
+  /// inserting one shifts every member after it.
+  /// </summary>
+  public enum ExternalEventTaskType
+  {
+    SelectAllMassFaces,
+    SelectSurfacesToAnalyze,
+    SetFaceMap,
+    PersistCalculationSettingToView,
+    SaveCalculationSettingToLastSupportedView,
+    CheckToSaveImageToProject, 
+    SaveImageToProject,
+    ResetSpatialFieldManager,
+    SetElementAsParam,
+    Analyze,   
+    ChangeUnit,
+    ChangeData,
+    InitializeDisplay,
+    UpdateDisplay,
+    UpdateInsolationDialog,
+    SetDefaultDisplayStyle,
+    SelectDisplayStyle,
+    CheckAndInvokeAnalysis,
+    CheckBoxValueChanged,
+    MassDynamicUpdate,
+    ShowSunSettingDialog,
+    ChangeSolarCalculationMethod,
+    UpdateAnalysisResultsIfRequired,
+    ExportResultsToCSV,
+    LegendShowHide,
+    LegendRemove,
+    HideDialog,
+    SelectSurfaces,
+    SelectRoofSurfaces,
+    CheckAndChangeSunSettings,
+    UserSettingChanged,
+    UpdateAnalysisResults,
+    InvokeStudySettings
+  };
+}
