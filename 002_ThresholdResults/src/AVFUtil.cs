@@ -7,7 +7,6 @@ using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Analysis;
 using InsightRaaS;
 using Color = Autodesk.Revit.DB.Color;
-using JobMonitor;
 
 namespace ThresholdResults
 {

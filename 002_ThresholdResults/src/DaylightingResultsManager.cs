@@ -20,6 +20,7 @@ using LAUtility;
 using CCManager;
 using AggregationAPI;
 using static AggregationAPI.DaylightingResults;
+using View = Autodesk.Revit.DB.View;
 
 namespace ThresholdResults
 {
@@ -1410,11 +1411,10 @@ namespace ThresholdResults
             }
 
             // The outer loop runs over resolution[1] and indexes the first array dimension; the
-            // inner loop runs over resolution[0]. Both stop one short, so the last row and column
-            // are never read.
-            for (int row = startI; row < endColNo - 1; row += stepSize)
+            // inner loop runs over resolution[0]. Every row and column is read.
+            for (int row = startI; row < endColNo; row += stepSize)
             {
-                for (int col = startI; col < endRowNo - 1; col += stepSize)
+                for (int col = startI; col < endRowNo; col += stepSize)
                 {
                     XYZ pt = new XYZ(pointData.Data[row, col, 0], pointData.Data[row, col, 1], pointData.Data[row, col, 2]);
                     if (_runJobsInfo.ResultsDataMgr.IsPointInFloorBounds(pt, floor, false))
@@ -1622,9 +1622,9 @@ namespace ThresholdResults
             Stopwatch swInnerProc = new Stopwatch();
             swInnerProc.Reset();
             swInnerProc.Start();
-            for (int row = startI; row < endColNo - 1; row += stepSize)
+            for (int row = startI; row < endColNo; row += stepSize)
             {
-                for (int col = startI; col < endRowNo - 1; col += stepSize)
+                for (int col = startI; col < endRowNo; col += stepSize)
                 {
                     XYZ pt = new XYZ(pointData.Data[row, col, 0], pointData.Data[row, col, 1], pointData.Data[row, col, 2]);
                     if (_runJobsInfo.ResultsDataMgr.IsPointInFloorBounds(pt, floor, false))

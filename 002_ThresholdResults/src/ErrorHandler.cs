@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
-using RdaRevitCommon;
 
 namespace ThresholdResults
 {

@@ -6,7 +6,6 @@ using System.Reflection;
 
 using Autodesk.Revit.DB;
 
-using CCManager;
 using InsightRaaS;
 using LAUtility;
 using RdaRevitCommon;

@@ -6,11 +6,9 @@ using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.UI;
-using JM.LE.SDKBase;
 using System.Reflection;
 
 using CCManager;
-using RevitDBExtr;
 
 namespace ThresholdResults
 {

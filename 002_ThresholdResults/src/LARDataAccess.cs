@@ -5,10 +5,8 @@ using System.Reflection;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using CCManager;
-using IncentiveTemplateData;
 using InsightRaaS;
 using LAUtility;
-using SDF;
 
 namespace ThresholdResults
 {

@@ -1,13 +1,5 @@
-using System.Windows.Forms;
-using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Mechanical;
-using Autodesk.Revit.DB.Plumbing;
-using Autodesk.Revit.DB.Analysis;
-using Autodesk.Revit.UI;
 
-using Autodesk.Revit.UI.Events;
-using Autodesk.Revit.ApplicationServices;
 
 namespace ThresholdResults
 {

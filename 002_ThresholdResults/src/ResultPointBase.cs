@@ -40,5 +40,18 @@ namespace ThresholdResults
       }
       return returnValue;
     }
+
+    // Points at almost the same location are the same point, so IndexOf finds a point already
+    // stored and the results of several jobs for it merge.
+    public override bool Equals(object obj)
+    {
+      return CompareTo(obj) == 0;
+    }
+
+    // Almost equal points must hash alike, so all points share one hash.
+    public override int GetHashCode()
+    {
+      return 0;
+    }
   }
 }

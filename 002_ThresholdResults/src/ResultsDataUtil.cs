@@ -8,9 +8,9 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.UI;
-using JobMonitorAccess;
 
 using LAUtility;
+using Result = LAUtility.Result;
 
 namespace ThresholdResults {
     /// <summary>

@@ -1,4 +1,3 @@
-using JobMonitor;
 using LightThresholds;
 using System;
 using System.Diagnostics;

@@ -1,14 +1,3 @@
-using System.Windows.Interop;
-
-using Autodesk.Ecotect.EcotectServices;
-using Autodesk.Ecotect.IfcBase;
-
-using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Analysis;
-using Autodesk.Revit.DB.Architecture;
-using Autodesk.Revit.UI;
-using Autodesk.Revit.UI.Selection;
-
 namespace InsolationAnalysis
 {
   /// <summary>

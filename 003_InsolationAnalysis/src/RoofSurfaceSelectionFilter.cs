@@ -1,9 +1,5 @@
 using System;
-using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Architecture;
-using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using Autodesk.Revit.Exceptions;
 
 namespace InsolationAnalysis
 {

@@ -1,9 +1,3 @@
-using Autodesk.Ecotect.EcotectServices;
-using Autodesk.Ecotect.IfcBase;
-
-using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Analysis;
-
 namespace InsolationAnalysis
 {
   /// <summary>

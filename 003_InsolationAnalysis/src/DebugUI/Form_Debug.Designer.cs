@@ -1,4 +1,3 @@
-using System.Drawing;
 namespace InsolationAnalysis.DebugUI
 {
   partial class Form_Debug

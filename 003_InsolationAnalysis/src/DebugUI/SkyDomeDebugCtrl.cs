@@ -156,9 +156,9 @@ namespace InsolationAnalysis.DebugUI
       {
         for (int j = 0; j < ECO_MASK_AZI_SEGMENTS; ++j)
         {
-          // Hit testing uses each cell's bounding box rather than its exact shape. Where boxes
-          // overlap, the first matching index wins, and only that cell is highlighted.
-          if (ShadingRegions[i, j].GetBounds(g).Contains(e.Location) && (!isFound))
+          // Hit testing uses each cell's exact shape. On a shared edge the first matching index
+          // wins, and only that cell is highlighted.
+          if (ShadingRegions[i, j].IsVisible(e.Location) && (!isFound))
           {
             HighLightBorder[i, j] = true;
             isFound = true;

@@ -1,0 +1,11 @@
+using System;
+
+namespace InsolationAnalysis
+{
+    /// <summary>
+    /// This is the arguments of event for analysis state changed
+    /// </summary>
+    public class AnalysisStateChangedEventArgs : EventArgs
+    {
+    }
+}
