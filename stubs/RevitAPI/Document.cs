@@ -77,6 +77,7 @@ namespace Autodesk.Revit.DB
     protected internal virtual void Load(XElement x)
     {
       Name = (string)x.Attribute("Name");
+      LoadCommon(x);
       foreach (XElement p in x.Elements("Parameter"))
       {
         StorageType type = (StorageType)Enum.Parse(typeof(StorageType), (string)p.Attribute("Type") ?? "String");
@@ -92,6 +93,7 @@ namespace Autodesk.Revit.DB
     protected internal virtual void Save(XElement x)
     {
       if (Name != null) x.SetAttributeValue("Name", Name);
+      SaveCommon(x);
       foreach (Parameter p in m_parameters)
       {
         XElement px = new XElement("Parameter", new XAttribute("Name", p.Definition.Name), new XAttribute("Type", p.StorageType));
@@ -150,6 +152,7 @@ namespace Autodesk.Revit.DB
       XElement root = XDocument.Load(path).Root;
       foreach (XElement x in root.Elements())
       {
+        if (x.Name.LocalName == "Schema") { ExtensibleStorage.Schema.Load(x); continue; }
         Type t = typeof(Document).Assembly.GetTypes().FirstOrDefault(c => c.Name == x.Name.LocalName && typeof(Element).IsAssignableFrom(c));
         if (t == null) throw new InvalidDataException("Unknown element " + x.Name.LocalName);
         Element e = (Element)Activator.CreateInstance(t, true);
@@ -170,6 +173,7 @@ namespace Autodesk.Revit.DB
         e.Save(x);
         root.Add(x);
       }
+      ExtensibleStorage.Schema.SaveUsed(root);
       root.Save(path);
       PathName = Path.GetFullPath(path);
       IsModified = false;
