@@ -9,6 +9,7 @@ using Autodesk.Revit.DB;
 using InsightRaaS;
 using LAUtility;
 using RdaRevitCommon;
+using Result = InsightRaaS.Result;
 
 namespace ThresholdResults
 {

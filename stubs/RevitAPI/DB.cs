@@ -13,9 +13,9 @@ namespace Autodesk.Revit.DB
 {
   public enum BuiltInCategory
   {
-    INVALID = -1, OST_Rooms = -2000160, OST_Levels = -2000240, OST_Floors = -2000032, OST_Views = -2000279,
-    OST_Schedules = -2000573, OST_ProjectBasePoint = -2001271, OST_SharedBasePoint = -2001272, OST_RvtLinks = -2001352,
-    OST_Phases = -2000530, OST_DesignOptions = -2000540, OST_TextNotes = -2000300, OST_AnalysisDisplayStyle = -2000620,
+    INVALID = -1, OST_Rooms = -101, OST_Levels = -102, OST_Floors = -103, OST_Views = -104, OST_Schedules = -105,
+    OST_ProjectBasePoint = -106, OST_SharedBasePoint = -107, OST_RvtLinks = -108, OST_Phases = -109, OST_DesignOptions = -110,
+    OST_TextNotes = -111,
   }
 
   public enum BuiltInParameter
@@ -50,10 +50,15 @@ namespace Autodesk.Revit.DB
     public virtual Location Location => null;
     protected virtual BuiltInCategory CategoryKind => BuiltInCategory.INVALID;
     public Category Category => CategoryKind == BuiltInCategory.INVALID ? null : new Category(CategoryKind);
-    public bool IsValidObject => Document?.GetElement(Id) == this;
 
     /// <summary>A built-in parameter; the element's own attributes are kept in these.</summary>
-    public Parameter get_Parameter(BuiltInParameter bip) => m_builtIn.TryGetValue(bip, out Parameter p) ? p : null;
+    public Parameter get_Parameter(BuiltInParameter bip) => m_builtIn.TryGetValue(bip, out Parameter p) ? p : ComputedParameter(bip);
+
+    /// <summary>A built-in parameter computed from the element (read-only), for those not kept.</summary>
+    protected virtual Parameter ComputedParameter(BuiltInParameter bip) => null;
+
+    internal IEnumerable<Parameter> AllParameters() =>
+      Enum.GetValues(typeof(BuiltInParameter)).Cast<BuiltInParameter>().Select(get_Parameter).Where(p => p != null).Concat(m_parameters);
 
     protected Parameter BuiltIn(BuiltInParameter bip, StorageType type, object value)
     {
@@ -61,8 +66,6 @@ namespace Autodesk.Revit.DB
       else p.SetValue(value);
       return p;
     }
-
-    protected object BuiltInValue(BuiltInParameter bip) => get_Parameter(bip)?.Value;
 
     public Entity GetEntity(Schema schema) => m_entities.TryGetValue(schema.GUID, out Entity e) ? e.Copy() : new Entity();
 
@@ -77,12 +80,17 @@ namespace Autodesk.Revit.DB
 
     /// <summary>The geometry object a reference points at (a floor's top face).</summary>
     public virtual GeometryObject GetGeometryObjectFromReference(Reference reference) => null;
-    public virtual GeometryElement get_Geometry(Options options) => null;
+
+    partial void LoadCommon(XElement x);
+    partial void SaveCommon(XElement x);
 
     partial void LoadCommon(XElement x)
     {
       LevelId = new ElementId((int?)x.Attribute("Level") ?? -1);
       m_designOption = (int?)x.Attribute("DesignOption") ?? -1;
+      m_hiddenIn = Numbers((string)x.Attribute("Hidden")).Select(d => (int)d).ToList();
+      CreatedPhaseId = new ElementId((int?)x.Attribute("CreatedPhase") ?? -1);
+      DemolishedPhaseId = new ElementId((int?)x.Attribute("DemolishedPhase") ?? -1);
       foreach (XElement e in x.Elements("Entity"))
       {
         Entity entity = (Entity)Entity.Decode(e);
@@ -94,8 +102,17 @@ namespace Autodesk.Revit.DB
     {
       if (LevelId.IntegerValue >= 0) x.SetAttributeValue("Level", LevelId.IntegerValue);
       if (m_designOption >= 0) x.SetAttributeValue("DesignOption", m_designOption);
+      if (m_hiddenIn.Count > 0) x.SetAttributeValue("Hidden", string.Join(",", m_hiddenIn));
+      if (CreatedPhaseId.IntegerValue >= 0) x.SetAttributeValue("CreatedPhase", CreatedPhaseId.IntegerValue);
+      if (DemolishedPhaseId.IntegerValue >= 0) x.SetAttributeValue("DemolishedPhase", DemolishedPhaseId.IntegerValue);
       foreach (Entity e in m_entities.Values) x.Add(Entity.Encode("Entity", e));
     }
+
+    /// <summary>A plan polygon "x,y x,y ..." (z 0).</summary>
+    internal static IList<XYZ> Points(string s) =>
+      (s ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(p => Numbers(p)).Select(p => new XYZ(p[0], p[1], 0)).ToList();
+
+    internal static string PointsText(IList<XYZ> points) => string.Join(" ", points.Select(p => Text(p.X, p.Y)));
 
     internal static double[] Numbers(string s) =>
       (s ?? "").Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(v => double.Parse(v, CultureInfo.InvariantCulture)).ToArray();
@@ -113,8 +130,9 @@ namespace Autodesk.Revit.DB
   public class Level : Element
   {
     public double Elevation { get; set; }
-    public double ProjectElevation => Elevation;
     protected override BuiltInCategory CategoryKind => BuiltInCategory.OST_Levels;
+    protected override Parameter ComputedParameter(BuiltInParameter bip) =>
+      bip == BuiltInParameter.DATUM_TEXT ? new Parameter(bip.ToString(), StorageType.String, Name) { IsReadOnly = true } : null;
 
     protected internal override void Load(XElement x)
     {
@@ -127,6 +145,44 @@ namespace Autodesk.Revit.DB
       base.Save(x);
       x.SetAttributeValue("Elevation", Elevation);
     }
+  }
+
+  /// <summary>
+  /// A floor: model file attributes Level, Outline "x,y x,y ..." (plan polygon, feet) and Offset (its top
+  /// above the level). Its top face is the outline at that height.
+  /// </summary>
+  public class Floor : HostObject
+  {
+    IList<XYZ> m_outline = new List<XYZ>();
+    public double Offset { get; set; }
+    protected override BuiltInCategory CategoryKind => BuiltInCategory.OST_Floors;
+    public override bool HasPhases() => true;
+    double TopZ => ((Document?.GetElement(LevelId) as Level)?.Elevation ?? 0) + Offset;
+
+    internal override Face TopFace() => m_outline.Count < 3 ? null : new PlanarFace(m_outline.Select(p => new XYZ(p.X, p.Y, TopZ)).ToList(), XYZ.BasisZ, new Reference(this));
+    public override GeometryObject GetGeometryObjectFromReference(Reference reference) => TopFace();
+
+    protected override Parameter ComputedParameter(BuiltInParameter bip) =>
+      bip == BuiltInParameter.HOST_AREA_COMPUTED ? new Parameter(bip.ToString(), StorageType.Double, Math.Abs(PlanarFace.SignedArea(m_outline))) { IsReadOnly = true } : null;
+
+    protected internal override void Load(XElement x)
+    {
+      base.Load(x);
+      m_outline = Points((string)x.Attribute("Outline"));
+      Offset = (double?)x.Attribute("Offset") ?? 0;
+    }
+
+    protected internal override void Save(XElement x)
+    {
+      base.Save(x);
+      x.SetAttributeValue("Outline", PointsText(m_outline));
+      x.SetAttributeValue("Offset", Offset);
+    }
+  }
+
+  public class HostObject : Element
+  {
+    internal virtual Face TopFace() => null;
   }
 
   public class Phase : Element
@@ -161,7 +217,10 @@ namespace Autodesk.Revit.DB
     }
   }
 
-  /// <summary>A design option: model file attributes Primary (bool) and Active (bool, the document's active option).</summary>
+  /// <summary>
+  /// A design option: model file attributes Primary and Active (the document's active option), Set (the
+  /// option set's id) and, on the element standing for an option set, Title and PrimaryOption.
+  /// </summary>
   public class DesignOption : Element
   {
     public bool IsPrimary { get; set; }
@@ -177,9 +236,9 @@ namespace Autodesk.Revit.DB
       IsPrimary = (bool?)x.Attribute("Primary") ?? false;
       m_active = (bool?)x.Attribute("Active") ?? false;
       BuiltIn(BuiltInParameter.OPTION_NAME, StorageType.String, Name);
-      BuiltIn(BuiltInParameter.OPTION_SET_TITLE, StorageType.String, (string)x.Attribute("Set") ?? "");
-      BuiltIn(BuiltInParameter.OPTION_SET_ID, StorageType.ElementId, new ElementId((int?)x.Attribute("SetId") ?? -1));
-      BuiltIn(BuiltInParameter.OPTION_SET_PRIMARY, StorageType.Integer, IsPrimary ? 1 : 0);
+      BuiltIn(BuiltInParameter.OPTION_SET_ID, StorageType.ElementId, new ElementId((int?)x.Attribute("Set") ?? -1));
+      BuiltIn(BuiltInParameter.OPTION_SET_TITLE, StorageType.String, (string)x.Attribute("Title") ?? "");
+      BuiltIn(BuiltInParameter.OPTION_SET_PRIMARY, StorageType.ElementId, new ElementId((int?)x.Attribute("PrimaryOption") ?? -1));
     }
 
     protected internal override void Save(XElement x)
@@ -187,8 +246,9 @@ namespace Autodesk.Revit.DB
       base.Save(x);
       x.SetAttributeValue("Primary", IsPrimary);
       x.SetAttributeValue("Active", m_active);
-      x.SetAttributeValue("Set", BuiltInValue(BuiltInParameter.OPTION_SET_TITLE));
-      x.SetAttributeValue("SetId", (BuiltInValue(BuiltInParameter.OPTION_SET_ID) as ElementId)?.IntegerValue);
+      x.SetAttributeValue("Set", get_Parameter(BuiltInParameter.OPTION_SET_ID).AsElementId().IntegerValue);
+      x.SetAttributeValue("Title", get_Parameter(BuiltInParameter.OPTION_SET_TITLE).AsString());
+      x.SetAttributeValue("PrimaryOption", get_Parameter(BuiltInParameter.OPTION_SET_PRIMARY).AsElementId().IntegerValue);
     }
   }
 
@@ -264,7 +324,6 @@ namespace Autodesk.Revit.DB
     public byte Red { get; }
     public byte Green { get; }
     public byte Blue { get; }
-    public bool IsValid => true;
   }
 
   public enum DisplayUnitType { DUT_UNDEFINED, DUT_DECIMAL_FEET, DUT_MILLIMETERS, DUT_FOOTCANDLES, DUT_LUX, DUT_PERCENTAGE, DUT_SQUARE_FEET, DUT_SQUARE_METERS }
@@ -272,41 +331,41 @@ namespace Autodesk.Revit.DB
 
   public class FormatOptions
   {
-    public FormatOptions() { }
-    public FormatOptions(DisplayUnitType units) { DisplayUnits = units; }
     public bool UseDefault { get; set; } = true;
     public DisplayUnitType DisplayUnits { get; set; }
     public double Accuracy { get; set; } = 0.01;
+    public UnitSymbolType UnitSymbol { get; set; }
+    public bool SuppressTrailingZeros { get; set; }
+    public bool CanSuppressTrailingZeros() => DisplayUnits != DisplayUnitType.DUT_UNDEFINED;
   }
 
-  /// <summary>The document's unit settings; areas show in square feet unless the model file says otherwise.</summary>
+  public enum UnitSymbolType { UST_NONE, UST_SQ_FT, UST_M_SUP_2, UST_PERCENT_SIGN }
+
+  /// <summary>The document's unit settings: imperial (areas in square feet, lengths in feet).</summary>
   public class Units
   {
     readonly Dictionary<UnitType, FormatOptions> m_options = new Dictionary<UnitType, FormatOptions>();
     public FormatOptions GetFormatOptions(UnitType type) =>
-      m_options.TryGetValue(type, out FormatOptions o) ? o : m_options[type] = new FormatOptions(type == UnitType.UT_Area ? DisplayUnitType.DUT_SQUARE_FEET : DisplayUnitType.DUT_DECIMAL_FEET) { UseDefault = false };
-    public void SetFormatOptions(UnitType type, FormatOptions options) { m_options[type] = options; }
+      m_options.TryGetValue(type, out FormatOptions o) ? o : m_options[type] = new FormatOptions
+      { UseDefault = false, DisplayUnits = type == UnitType.UT_Area ? DisplayUnitType.DUT_SQUARE_FEET : DisplayUnitType.DUT_DECIMAL_FEET, UnitSymbol = type == UnitType.UT_Area ? UnitSymbolType.UST_SQ_FT : UnitSymbolType.UST_NONE };
   }
 
   public partial class Document
   {
     Units m_units;
     public Units GetUnits() => m_units ?? (m_units = new Units());
-    public void SetUnits(Units units) { m_units = units; }
     /// <summary>The active view: the first view whose model file attribute Active is true, else the first 3D view.</summary>
     public View ActiveView => m_elements.Values.OfType<View>().FirstOrDefault(v => v.IsActive) ?? m_elements.Values.OfType<View3D>().FirstOrDefault();
   }
 
+  /// <summary>Groups transactions into one undo step; the stand-in keeps no undo, so only the status changes.</summary>
   public class TransactionGroup : IDisposable
   {
-    readonly Document m_doc;
-    public TransactionGroup(Document doc, string name) { m_doc = doc; }
+    public TransactionGroup(Document doc, string name) { }
     public TransactionStatus Status { get; private set; }
     public TransactionStatus Start() => Status = TransactionStatus.Started;
     public TransactionStatus Assimilate() => Status = TransactionStatus.Committed;
-    public TransactionStatus Commit() => Status = TransactionStatus.Committed;
     public TransactionStatus RollBack() => Status = TransactionStatus.RolledBack;
-    public bool HasStarted() => Status != TransactionStatus.Uninitialized;
     public void Dispose() { }
   }
 
@@ -334,8 +393,9 @@ namespace Autodesk.Revit.DB
 
   public static class ExportUtils
   {
-    /// <summary>The id an energy-analysis export gives the element, from its unique id.</summary>
-    public static string GetGBXMLDocumentId(Document doc) => doc.Title;
+    /// <summary>The document's id for energy-analysis exports: a GUID derived from its file path.</summary>
+    public static Guid GetGBXMLDocumentId(Document doc) =>
+      new Guid(System.Security.Cryptography.MD5.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(doc.PathName)));
   }
 
   // ---- filters and the collector ----
@@ -386,12 +446,9 @@ namespace Autodesk.Revit.DB
     public FilteredElementCollector OfCategory(BuiltInCategory category) => WherePasses(new ElementCategoryFilter(category));
     public FilteredElementCollector WherePasses(ElementFilter filter) => Where(filter.PassesFilter);
     public FilteredElementCollector WhereElementIsNotElementType() => Where(e => !(e is ElementType));
-    public FilteredElementCollector WhereElementIsElementType() => Where(e => e is ElementType);
     public IList<Element> ToElements() => m_elements.ToList();
     public ICollection<ElementId> ToElementIds() => m_elements.Select(e => e.Id).ToList();
     public Element FirstElement() => m_elements.FirstOrDefault();
-    public ElementId FirstElementId() => FirstElement()?.Id ?? ElementId.InvalidElementId;
-    public int GetElementCount() => m_elements.Count;
     public IEnumerator<Element> GetEnumerator() => m_elements.GetEnumerator();
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
   }

@@ -12,6 +12,7 @@ namespace Autodesk.Revit.DB
   {
     public static readonly ElementId InvalidElementId = new ElementId(-1);
     public ElementId(int id) { IntegerValue = id; }
+    public ElementId(BuiltInCategory category) : this((int)category) { }
     public int IntegerValue { get; }
     public int CompareTo(ElementId other) => IntegerValue.CompareTo(other.IntegerValue);
     public override bool Equals(object obj) => obj is ElementId o && o.IntegerValue == IntegerValue;
@@ -111,7 +112,7 @@ namespace Autodesk.Revit.DB
     internal readonly SortedDictionary<int, Element> m_elements = new SortedDictionary<int, Element>();
     int m_nextId = 1;
 
-    public Document(ApplicationServices.Application app) { Application = app; }
+    public Document(ApplicationServices.Application app) { Application = app; app?.Documents.Add(this); }
     public ApplicationServices.Application Application { get; }
     public string PathName { get; internal set; } = "";
     public string Title => PathName.Length > 0 ? Path.GetFileNameWithoutExtension(PathName) : "Project1";
