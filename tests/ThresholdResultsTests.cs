@@ -1,13 +1,20 @@
 // Tests of part 002 (ThresholdResults): the result rules the analysis jobs rest on, through the
 // part's own classes.
+using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using Autodesk.Revit.DB;
 using ThresholdResults;
 using Xunit;
 
-public class ThresholdResultsTests
+public class ThresholdResultsTests : IDisposable
 {
+    readonly string _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "trr-" + Guid.NewGuid().ToString("N"))).FullName;
+
+    public void Dispose() => Directory.Delete(_dir, true);
+
     static ResultPointBase Pt(double x, double illum1, double illum2) => new DaylightingResultPoint(new XYZ(x, 0, 0), illum1, illum2);
 
     [Theory]
@@ -45,5 +52,52 @@ public class ThresholdResultsTests
         Assert.Equal((75, 25, 50), (sdaPass, aseFail, bothPass));
         Assert.True(((AggregateSDAResultPoint)points[3]).PassesBoth);
         Assert.False(((AggregateSDAResultPoint)points[2]).PassesBoth);
+    }
+
+    /// <summary>Downloads a run's jobs, each the same 2 by 2 grid over one floor, 2 environments.</summary>
+    IList<ResultPointBase> Download(AnalysisType type, int jobs)
+    {
+        string exr = Path.Combine(_dir, "job.exr"), model = Path.Combine(_dir, "model.xml");
+        File.WriteAllText(exr, "plane,0,2,2\n0,0,position,1,1,3\n0,1,position,3,1,3\n1,0,position,1,3,3\n1,1,position,3,3,3\n0,0,result,500\n0,1,result,500\n1,0,result,500\n1,1,result,500\n"
+            + "plane,1,2,2\n0,0,result,400\n1,0,result,400\n");
+        File.WriteAllText(model, "<Model><Level Id=\"1\" Name=\"L1\" Elevation=\"0\"/><Floor Id=\"3\" Name=\"F\" Level=\"1\" Outline=\"0,0 4,0 4,4 0,4\"/></Model>");
+        Document doc = Document.Open(new Autodesk.Revit.ApplicationServices.Application(), model, false);
+        var run = new AnalysisRunInfoLive("guid", 1) { AnalysisType = type, JobQuality = CCManager.AnalysisQuality.Normal,
+            FloorJobsInfos = Enumerable.Range(0, jobs).Select(j => new FloorJobInfo("j" + j, new ElementId(3), 2, "", exr, false)).ToList() };
+        new DaylightingResultsManager(doc, run, null).DownloadAndStorePointsResults(false);
+        return run.ResultsDataMgr.GetLevelResultPoints(new ElementId(1)).OrderBy(p => p.Location.X).ThenBy(p => p.Location.Y).ToList();
+    }
+
+    [Fact]
+    public void SdaDownloadSumsTheHoursOfAPointsJobs()
+    {
+        var points = Download(AnalysisType.sDA, 2).Cast<AggregateSDAResultPoint>();
+        Assert.Equal(new[] { "1,1:4/4", "1,3:4/4", "3,1:2/4", "3,3:2/4" }, points.Select(p => $"{p.Location.X},{p.Location.Y}:{p.HoursAboveSDAThreshold}/{p.HoursSimulated}"));
+    }
+
+    [Fact]
+    public void IlluminanceDownloadReadsTheWholeGrid()
+    {
+        var points = Download(AnalysisType.LEEDv40, 1).Cast<DaylightingResultPoint>();
+        Assert.Equal(new[] { "1,1:500/400", "1,3:500/400", "3,1:500/0", "3,3:500/0" }, points.Select(p => $"{p.Location.X},{p.Location.Y}:{p.Illuminance1}/{p.Illuminance2}"));
+    }
+
+    [Fact]
+    public void DaylightingSchedulesShowTheRoomsLevelsAndWholeBuildingResults()
+    {
+        string model = Path.Combine(_dir, "model.xml");
+        File.WriteAllText(model, $@"<Model><Level Id=""1"" Name=""L1"" Elevation=""0""><Parameter Name=""{LAUtility.Resources.BothPercentWithin}"" Type=""Double"" Value=""50""/></Level>
+<Room Id=""2"" Name=""Office"" Level=""1"" Number=""101"" Boundary=""0,0 10,0 10,10 0,10"">
+<Parameter Name=""{ThresholdResults.Resources.DaylightingText}"" Type=""Integer"" Value=""1"" Guid=""6b0e4a64-8c52-4d1a-9d2e-3f7c1b5a9e10""/>
+<Parameter Name=""{LAUtility.Resources.AMPercentWithin}"" Type=""Double"" Value=""80""/></Room></Model>");
+        Document doc = Document.Open(new Autodesk.Revit.ApplicationServices.Application(), model, false);
+        var run = new AnalysisRunInfoLive("guid", 1) { AnalysisType = AnalysisType.LEEDv40, UserRunName = "Run A" };
+        var util = new DaylightingScheduleUtil(doc) { MinThreshold = 300, MaxThreshold = 3000 };
+        Assert.True(util.UpdateDaylightingRoomSchedule(run, 80, 60, 50, 900, 700) && util.UpdateDaylightingLevelSchedule(run, 80, 60, 50, 900, 700));
+        var schedules = new FilteredElementCollector(doc).OfClass(typeof(ViewSchedule)).Cast<ViewSchedule>().ToList();
+        TableSectionData rooms = schedules[0].GetTableData().GetSectionData(SectionType.Body), levels = schedules[1].GetTableData().GetSectionData(SectionType.Body);
+        Assert.Equal("Office 101 100 1 80", string.Join(" ", Enumerable.Range(1, 5).Select(c => rooms.GetCellText(1, c))));
+        Assert.Equal("L1 50", levels.GetCellText(1, 0) + " " + levels.GetCellText(1, 1));
+        Assert.Contains("80% of area in the morning, 60% in the afternoon, 50% at both", schedules[0].GetTableData().GetSectionData(SectionType.Header).GetCellText(2, 0));
     }
 }

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Analysis;
-using InsightRaaS;
 using Color = Autodesk.Revit.DB.Color;
 
 namespace ThresholdResults
@@ -613,8 +612,9 @@ namespace ThresholdResults
                 case AnalysisType.LEED2009:
                 case AnalysisType.LEEDv40:
                     // Daylighting values are capped at maxIllForAvf with no lower limit. The run
-                    // thresholds decide the combined third value.
-                    CalculatePointsAndValues(face, view, results, out uvPts, out valList, -1, maxIllForAvf, -1, runInfo.MinThreshold, runInfo.MaxThreshold);
+                    // thresholds decide the combined third value. Daylight factors are percentages,
+                    // capped at 100: one value per point, for their one measure.
+                    CalculatePointsAndValues(face, view, results, out uvPts, out valList, -1, analysisType == AnalysisType.DaylightFactor ? 100 : maxIllForAvf, -1, runInfo.MinThreshold, runInfo.MaxThreshold);
                     break;
                 case AnalysisType.SolarAccess:
                     // Solar access needs no clamping. altVal supplies the room-level second value.

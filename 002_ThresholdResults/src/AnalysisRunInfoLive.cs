@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.InteropServices;
 
 using Autodesk.Revit.DB;
-using Autodesk.Revit.UI;
 
 using JobMonitor;
 using InsightRaaS;
-using CCManager;
 using LAUtility;
 using System.Drawing;
 using System.Windows.Forms;

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using System.Windows.Forms;
 using System.Reflection;
 
 using Autodesk.Revit.DB;
@@ -13,14 +12,11 @@ using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.DB.Analysis;
 using Autodesk.Revit.UI;
 
-using InsightRaaS;
 using SDF;
 using EXR;
-using LAUtility;
 using CCManager;
 using AggregationAPI;
 using static AggregationAPI.DaylightingResults;
-using View = Autodesk.Revit.DB.View;
 
 namespace ThresholdResults
 {

@@ -91,7 +91,7 @@ namespace ThresholdResults
   {
     public static RDALogger MainLog;
     public static RDALogger ProcLog;
-    public static class LogType { public const int Info = 1, Warning = 1, Error = 1; } // indents under the method line
+    public static class LogType { public const int Info = 1, Warning = 1, Error = 1; } // logged as an indent, under the method's line
     private System.Text.StringBuilder logMessages;
     private string logDocName = "UNDEFINED";
     private string pathFile;

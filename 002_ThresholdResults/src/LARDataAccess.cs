@@ -5,8 +5,6 @@ using System.Reflection;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using CCManager;
-using InsightRaaS;
-using LAUtility;
 
 namespace ThresholdResults
 {

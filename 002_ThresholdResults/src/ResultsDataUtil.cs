@@ -1723,7 +1723,7 @@ namespace ThresholdResults {
                 }
             }
 
-            // The percentages are divided by the area of rooms with results only.
+            // The percentages and averages are divided by the area of rooms with results only.
             if(daylightingArea > 0.01) {
                 percentAbove1 = totalAbove1 / daylightingArea;
                 percentBelow1 = totalBelow1 / daylightingArea;
@@ -1734,8 +1734,8 @@ namespace ThresholdResults {
                 percentAboves = totalAboves / daylightingArea;
                 percentBelows = totalBelows / daylightingArea;
                 percentWithins = totalWithins / daylightingArea;
-                average1 = totalAvg1 / totalFloorArea;
-                average2 = totalAvg2 / totalFloorArea;
+                average1 = totalAvg1 / daylightingArea;
+                average2 = totalAvg2 / daylightingArea;
             }
 
             return bResult;

@@ -1,7 +1,5 @@
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Architecture;
 using System.Collections.Generic;
-using ThresholdResults;
 
 namespace ThresholdResults
 {

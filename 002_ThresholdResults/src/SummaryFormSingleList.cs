@@ -1,7 +1,4 @@
-using System.ComponentModel;
-using System.Drawing;
 using System.Globalization;
-using System.Windows.Forms;
 
 namespace ThresholdResults
 {

@@ -453,14 +453,3 @@ namespace Autodesk.Revit.DB
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
   }
 }
-
-namespace Autodesk.Revit.DB.ExtensibleStorage
-{
-  /// <summary>Passes the elements holding an entity of the schema.</summary>
-  public class ExtensibleStorageFilter : ElementFilter
-  {
-    readonly Guid m_schema;
-    public ExtensibleStorageFilter(Guid schemaGuid) { m_schema = schemaGuid; }
-    public override bool PassesFilter(Element e) => e.m_entities.ContainsKey(m_schema);
-  }
-}

@@ -60,8 +60,11 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
     /// <summary>Registers the schema for the session; a GUID already registered is refused.</summary>
     public Schema Finish()
     {
-      if (Schema.Lookup(m_schema.GUID) != null) throw new InvalidOperationException("A schema with this GUID already exists.");
-      Schema.s_schemas[m_schema.GUID] = m_schema;
+      lock (Schema.s_schemas)
+      {
+        if (Schema.Lookup(m_schema.GUID) != null) throw new InvalidOperationException("A schema with this GUID already exists.");
+        Schema.s_schemas[m_schema.GUID] = m_schema;
+      }
       return m_schema;
     }
   }
@@ -80,8 +83,8 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
     public AccessLevel ReadAccessLevel { get; internal set; }
     public AccessLevel WriteAccessLevel { get; internal set; }
 
-    public static Schema Lookup(Guid guid) => s_schemas.TryGetValue(guid, out Schema s) ? s : null;
-    public static IList<Schema> ListSchemas() => s_schemas.Values.ToList();
+    public static Schema Lookup(Guid guid) { lock (s_schemas) return s_schemas.TryGetValue(guid, out Schema s) ? s : null; }
+    public static IList<Schema> ListSchemas() { lock (s_schemas) return s_schemas.Values.ToList(); }
     public IList<Field> ListFields() => m_fields.ToList();
     public Field GetField(string name) => m_fields.FirstOrDefault(f => f.FieldName == name);
 
@@ -104,7 +107,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
           SubSchemaGUID = f.Attribute("SubSchema") == null ? Guid.Empty : new Guid((string)f.Attribute("SubSchema")),
           UnitType = (UnitType)Enum.Parse(typeof(UnitType), (string)f.Attribute("Unit") ?? "UT_Undefined"),
         });
-      s_schemas[guid] = s;
+      lock (s_schemas) if (Lookup(guid) == null) s_schemas[guid] = s;
     }
 
     /// <summary>Writes, first in the model file, the schemas the saved entities use.</summary>
@@ -263,5 +266,13 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         default: return null;
       }
     }
+  }
+
+  /// <summary>Passes the elements holding an entity of the schema.</summary>
+  public class ExtensibleStorageFilter : ElementFilter
+  {
+    readonly Guid m_schema;
+    public ExtensibleStorageFilter(Guid schemaGuid) { m_schema = schemaGuid; }
+    public override bool PassesFilter(Element e) => e.m_entities.ContainsKey(m_schema);
   }
 }

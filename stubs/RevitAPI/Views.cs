@@ -206,9 +206,11 @@ namespace Autodesk.Revit.DB
     /// </summary>
     public ElementId Id => IdOf(Definition.Name);
 
-    internal static ElementId IdOf(string name) =>
-      Enum.TryParse(name, out BuiltInParameter bip) ? new ElementId(-1000 - (int)bip)
-      : new ElementId(s_ids.TryGetValue(name, out int id) ? id : s_ids[name] = 1000000 + s_ids.Count);
+    internal static ElementId IdOf(string name)
+    {
+      if (Enum.TryParse(name, out BuiltInParameter bip)) return new ElementId(-1000 - (int)bip);
+      lock (s_ids) return new ElementId(s_ids.TryGetValue(name, out int id) ? id : s_ids[name] = 1000000 + s_ids.Count);
+    }
 
     /// <summary>The value as a schedule cell shows it.</summary>
     internal string CellText(Document doc) =>
@@ -430,8 +432,10 @@ namespace Autodesk.Revit.DB
       }
     }
 
+    /// <summary>Saves the rows as the model now has them, a schedule always showing current values.</summary>
     protected internal override void Save(XElement x)
     {
+      RefreshData();
       base.Save(x);
       x.SetAttributeValue("Category", Definition.CategoryId?.IntegerValue);
       foreach (ScheduleField f in Definition.m_fields)
