@@ -28,10 +28,12 @@ namespace ThresholdResults
             int version = int.Parse(LARDataAccess.GetResultsVersion(doc, ts));
             LARDataAccess.GetSDAASEThresholds(doc, out int sdaIllum, out int sdaPctHr, out int sda2Pt, out int sda3Pt, out int aseIllum, out int aseNumHr, out int aseArPct, ts);
             LARDataAccess.GetSolarAccessThresholds(doc, out int saMinHours, out int saIllum, ts);
+            LARDataAccess.GetRunInfoForInsight(doc, ts, out string docName, out string station, out string place, out double lat, out double lon, out double timezone);
             AnalysisRunInfoLive run = new AnalysisRunInfoLive(doc.ProjectInformation.UniqueId, doc.GetHashCode())
             {
                 _Version_ = version, AnalysisType = LARDataAccess.GetLARAnalysisType(doc, ts), JobQuality = LARDataAccess.GetQualityFlag(doc, ts),
-                UserRunName = LARDataAccess.GetUserRunName(doc, ts), UserDefinedTimes = LARDataAccess.GetUserDefinedTimes(doc, ts),
+                DocumentNameOnSubmit = docName, WeatherStationOnSubmit = station, PlaceNameOnSubmit = place,
+                LatitudeOnSubmit = lat, LongitudeOnSubmit = lon, TimezoneOnSubmit = timezone, UserRunName = LARDataAccess.GetUserRunName(doc, ts), UserDefinedTimes = LARDataAccess.GetUserDefinedTimes(doc, ts),
                 AnalysisPlaneHeight = LARDataAccess.GetAnalysisPlaneHeightValue(doc, ts),
                 MinThreshold = LARDataAccess.GetMinThreshold(doc, ts), MaxThreshold = LARDataAccess.GetMaxThreshold(doc, ts),
                 SDAIllumThresh = sdaIllum, SDAPctHrThresh = sdaPctHr, SDA2PtThresh = sda2Pt, SDA3PtThresh = sda3Pt,

@@ -20,7 +20,7 @@ namespace Host
     public static class Program
     {
         const string Usage = "usage: Host.exe MANIFEST.addin MODEL.xml COMMAND [--as-new] [--save-as PATH] [--login-refused]\n" +
-            "       [--save] [--addins-dir DIR] [--close-after SECONDS]";
+            "       [--save] [--addins-dir DIR] [--close-after SECONDS] [--click NAME,...]";
 
         [STAThread]
         public static int Main(string[] args)
@@ -40,6 +40,7 @@ namespace Host
             UIDocument.SaveAsPath = Option("--save-as");
             string addins = Option("--addins-dir") ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "AddInHost", "Addins");
             double closeAfter = double.Parse(Option("--close-after") ?? "-1", System.Globalization.CultureInfo.InvariantCulture);
+            string[] clicks = (Option("--click") ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             if (a.Count != 3)
             {
                 Console.Error.WriteLine(Usage);
@@ -48,7 +49,15 @@ namespace Host
 
             // The manifest names the assembly (relative to the manifest), the application class and the commands.
             XElement manifest = XDocument.Load(a[0]).Root;
-            Assembly assembly = Assembly.LoadFrom(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(a[0])), (string)manifest.Attribute("Assembly")));
+            string addinDir = Path.GetDirectoryName(Path.GetFullPath(a[0]));
+            // An assembly the add-in asks for under another version (002's form resources name their
+            // reader's assembly at version 4.0.0.0) is taken from the add-in's folder.
+            AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
+            {
+                string file = Path.Combine(addinDir, new AssemblyName(e.Name).Name + ".dll");
+                return File.Exists(file) ? Assembly.LoadFrom(file) : null;
+            };
+            Assembly assembly = Assembly.LoadFrom(Path.Combine(addinDir, (string)manifest.Attribute("Assembly")));
             string command = manifest.Elements("Command").Select(c => c.Value.Trim()).FirstOrDefault(c => c == a[2] || c.EndsWith("." + a[2]));
             if (command == null)
             {
@@ -79,7 +88,8 @@ namespace Host
             UIApplication uiApp = new UIApplication(app) { ActiveUIDocument = new UIDocument(doc) };
             Console.WriteLine($"model: {(doc.PathName.Length > 0 ? doc.PathName : "(new, unsaved)")}, modified: {doc.IsModified}");
 
-            // Each window the add-in opens is printed when first seen; --close-after closes it after that many seconds.
+            // Each window the add-in opens is printed when first seen; --close-after closes the topmost one
+            // that long after it opened or came back on top; --click presses the first one's named controls in turn.
             Dictionary<Form, DateTime> seen = new Dictionary<Form, DateTime>();
             bool done = false;
             Timer timer = new Timer { Interval = 100 };
@@ -89,9 +99,14 @@ namespace Host
                 {
                     if (!seen.ContainsKey(f))
                     {
+                        if (seen.Count == 0 && clicks.Length > 0) f.BeginInvoke((Action)(() => { foreach (string name in clicks) Press(f, name); }));
                         seen[f] = DateTime.Now;
                         Console.WriteLine($"window: \"{f.Text}\"");
                         PrintLabels(f);
+                    }
+                    else if (f != WinFormsApp.OpenForms[WinFormsApp.OpenForms.Count - 1])
+                    {
+                        seen[f] = DateTime.Now;
                     }
                     else if (closeAfter >= 0 && (DateTime.Now - seen[f]).TotalSeconds >= closeAfter)
                     {
@@ -127,6 +142,15 @@ namespace Host
             }
             addIn?.OnShutdown(controlled);
             return result == Result.Succeeded ? 0 : 1;
+        }
+
+        /// <summary>A person's click on the form's control of that name; HelpButton is the title bar's help button.</summary>
+        static void Press(Form form, string name)
+        {
+            Console.WriteLine($"clicking {name} on \"{form.Text}\"");
+            const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            if (name == "HelpButton") typeof(Form).GetMethod("OnHelpButtonClicked", flags).Invoke(form, new object[] { new System.ComponentModel.CancelEventArgs() });
+            foreach (Control c in form.Controls.Find(name, true)) typeof(Control).GetMethod("OnClick", flags).Invoke(c, new object[] { EventArgs.Empty });
         }
 
         static void PrintLabels(Control control)
