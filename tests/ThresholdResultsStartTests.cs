@@ -16,6 +16,11 @@ using Xunit;
 using View = Autodesk.Revit.DB.View;
 using RevitApp = Autodesk.Revit.ApplicationServices.Application;
 
+/// <summary>Runs apart from the other tests: Mono's windows on two test threads at once disturb each other.</summary>
+[CollectionDefinition(nameof(ThresholdResultsStartTests), DisableParallelization = true)]
+public class ThresholdResultsStartCollection { }
+
+[Collection(nameof(ThresholdResultsStartTests))]
 public class ThresholdResultsStartTests : IDisposable
 {
     readonly string _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "trs-" + Guid.NewGuid().ToString("N"))).FullName;

@@ -33,7 +33,8 @@ namespace ThresholdResults
             {
                 _Version_ = version, AnalysisType = LARDataAccess.GetLARAnalysisType(doc, ts), JobQuality = LARDataAccess.GetQualityFlag(doc, ts),
                 DocumentNameOnSubmit = docName, WeatherStationOnSubmit = station, PlaceNameOnSubmit = place,
-                LatitudeOnSubmit = lat, LongitudeOnSubmit = lon, TimezoneOnSubmit = timezone, UserRunName = LARDataAccess.GetUserRunName(doc, ts), UserDefinedTimes = LARDataAccess.GetUserDefinedTimes(doc, ts),
+                LatitudeOnSubmit = lat, LongitudeOnSubmit = lon, TimezoneOnSubmit = timezone,
+                UserRunName = LARDataAccess.GetUserRunName(doc, ts), UserDefinedTimes = LARDataAccess.GetUserDefinedTimes(doc, ts),
                 AnalysisPlaneHeight = LARDataAccess.GetAnalysisPlaneHeightValue(doc, ts),
                 MinThreshold = LARDataAccess.GetMinThreshold(doc, ts), MaxThreshold = LARDataAccess.GetMaxThreshold(doc, ts),
                 SDAIllumThresh = sdaIllum, SDAPctHrThresh = sdaPctHr, SDA2PtThresh = sda2Pt, SDA3PtThresh = sda3Pt,
