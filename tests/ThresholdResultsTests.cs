@@ -100,4 +100,27 @@ public class ThresholdResultsTests : IDisposable
         Assert.Equal("L1 50", levels.GetCellText(1, 0) + " " + levels.GetCellText(1, 1));
         Assert.Contains("80% of area in the morning, 60% in the afternoon, 50% at both", schedules[0].GetTableData().GetSectionData(SectionType.Header).GetCellText(2, 0));
     }
+
+    [Fact]
+    public void SettingTheRoomScheduleStatusReportsSuccess()
+    {
+        string model = Path.Combine(_dir, "model.xml");
+        File.WriteAllText(model, "<Model><ProjectInfo Id=\"1\" Name=\"Project Information\"/></Model>");
+        Document doc = Document.Open(new Autodesk.Revit.ApplicationServices.Application(), model, false);
+        using (var t = new Transaction(doc, "status"))
+        {
+            t.Start();
+            Assert.True(ExtensibleStorageUtil.SetRoomScheduleStatusIsCurrent(doc, true));
+            t.Commit();
+        }
+        Assert.True(ExtensibleStorageUtil.IsRoomScheduleStatusCurrent(doc));
+    }
+
+    [Fact]
+    public void ResultPointsSortByLocation()
+    {
+        var points = new[] { new XYZ(0, 0, 3), new XYZ(2, 1, 1), new XYZ(0, 0, 2), new XYZ(1, 1, 1), new XYZ(5, 0, 1) }.Select(p => new ResultPointBase(p)).ToArray();
+        Array.Sort(points);
+        Assert.Equal("5,0,1 1,1,1 2,1,1 0,0,2 0,0,3", string.Join(" ", points.Select(p => $"{p.Location.X},{p.Location.Y},{p.Location.Z}")));
+    }
 }

@@ -235,20 +235,21 @@ namespace ThresholdResults
             InitJobMonitor();
         }
 
-        public void InitResultsForXML()
+        public bool InitResultsForXML()
         {
             // Stamps type, start time and submitted JSON before the job data is added. Needs
-            // RDAJobMonitor and ResultsDataMgr to be set, or the job data step fails and returns
-            // false.
+            // RDAJobMonitor and ResultsDataMgr to be set, or the job data step fails and this
+            // returns false.
             analysisRunData.AnalysisType = analysisType.ToString();
             analysisRunData.AnalysisDate = GetAnalysisTimeStamp();
             analysisRunData.JsonSubmittal = jsonSubmittal;
 
             // Appends one RaasJobInfo per monitored job on every call, and the next line appends
             // another AnalysisResult. Calling this twice leaves duplicates in analysisRunData.
-            SaveRaaSJobsDataForRun();
+            bool isSuccessful = SaveRaaSJobsDataForRun();
 
             analysisRunData.AnalysisResults.Add(new AnalysisResult());
+            return isSuccessful;
         }
         private bool SaveRaaSJobsDataForRun()
         {

@@ -151,7 +151,7 @@ namespace ThresholdResults
           // The filter limits the collector to elements that carry the V1 entity, so every element
           // visited here has one.
           fec.WherePasses(new ExtensibleStorageFilter(schema.GUID));
-          foreach (Element floor in fec)
+          foreach (Element floor in fec.ToElements())
           {
             Entity ent = floor.GetEntity(schema);
             if (ent.IsValid())
@@ -259,7 +259,7 @@ namespace ThresholdResults
         if (schema != null)
         {
           Entity ent = revitDoc.ProjectInformation.GetEntity(schema);
-          if (ent != null || ent.Schema != null)
+          if (ent != null && ent.Schema != null)
           {
             // All values are read before the old entity is deleted below, because the delete
             // discards them.
@@ -550,6 +550,7 @@ namespace ThresholdResults
         {
           ent.Set<bool>("RoomScheduleCurrent", status);
           revitDoc.ProjectInformation.SetEntity(ent);
+          retVal = true;
         }
         else
         {

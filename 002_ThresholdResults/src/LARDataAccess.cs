@@ -119,9 +119,8 @@ namespace ThresholdResults
                     }
                     else
                     {
-                        // Index 0 is the slot that SaveNewAnalysisEntity replaces or inserts into,
-                        // so this reads whichever run was last placed at the front.
-                        analysisInfoEntity = analysisInfoArray[0];
+                        // SetTimeStamp appends each new run, so the last one is the latest.
+                        analysisInfoEntity = analysisInfoArray[analysisInfoArray.Count - 1];
                     }
                 }
                 if (analysisInfoEntity != null && analysisInfoEntity.IsValid())

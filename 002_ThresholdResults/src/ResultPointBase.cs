@@ -24,7 +24,7 @@ namespace ThresholdResults
     // The IComparable interface had to be added inorder for Arrays.Sort(t); to work.
     public int CompareTo(object obj)
     {
-      int returnValue = -1; // Includes case where (Location.Z == ResultPoint.Location.Z)
+      int returnValue = -1;
 
       ResultPointBase resultPoint = obj as ResultPointBase;
       if (resultPoint != null)
@@ -32,6 +32,12 @@ namespace ThresholdResults
         if (this.Location.IsAlmostEqualTo(resultPoint.Location))
         {
           returnValue = 0;
+        }
+        else
+        {
+          // Low to high by Z, then Y, then X.
+          returnValue = this.Location.Z != resultPoint.Location.Z ? this.Location.Z.CompareTo(resultPoint.Location.Z)
+            : this.Location.Y != resultPoint.Location.Y ? this.Location.Y.CompareTo(resultPoint.Location.Y) : this.Location.X.CompareTo(resultPoint.Location.X);
         }
       }
       else
