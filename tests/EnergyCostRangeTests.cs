@@ -24,7 +24,7 @@ public class EnergyCostRangeTests : IDisposable
 
     public void Dispose() => Directory.Delete(_dir, true);
 
-    /// <summary>Runs folder: run 7 of model 1 finished with results, run 9 of model 2 (and the token) running.</summary>
+    /// <summary>Runs folder: run 7 of model 1 finished with results, run 9 of model 2 (and the token) running, run 11 of model 3 failed.</summary>
     static void StartService()
     {
         string runs = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ecr-runs-" + Guid.NewGuid().ToString("N"))).FullName;
@@ -34,6 +34,8 @@ public class EnergyCostRangeTests : IDisposable
         File.WriteAllText(Path.Combine(runs, "7", "results", "loadsreport.html"), "<html>loads</html>");
         Directory.CreateDirectory(Path.Combine(runs, "9"));
         File.WriteAllText(Path.Combine(runs, "9", "run.txt"), $"model=2\ntoken={Token}\nstatus=Running\ncurrentStep=2\ntotalSteps=4\n");
+        Directory.CreateDirectory(Path.Combine(runs, "11"));
+        File.WriteAllText(Path.Combine(runs, "11", "run.txt"), "model=3\nstatus=Failed\ncurrentStep=1\ntotalSteps=4\n");
         TcpListener free = new TcpListener(IPAddress.Loopback, 0);
         free.Start();
         int port = ((IPEndPoint)free.LocalEndpoint).Port;
@@ -107,6 +109,7 @@ public class EnergyCostRangeTests : IDisposable
     [Theory]
     [InlineData("<Parameter Name=\"ModelId\" Type=\"Integer\" Value=\"2\" />", "The Insight is being generated. Please try again later.")]
     [InlineData("<Parameter Name=\"DashboardToken\" Type=\"String\" Value=\"" + Token + "\" />", "The Insight is being generated. Please try again later.")]
+    [InlineData("<Parameter Name=\"ModelId\" Type=\"Integer\" Value=\"3\" />", "Create a model with Spaces and generate insight.")]
     [InlineData("", "Create a model with Spaces and generate insight.")]
     public void ShowEpLoads_NoFinishedRun_ShowsNotice(string info, string notice)
     {

@@ -106,7 +106,7 @@ namespace EnergyCostRange
 
         /// <summary>
         /// Returns the path of the downloaded results zip, "inprocess" when the run is not
-        /// finished, or "" when the model has no stored info or no run id above zero.
+        /// finished, or "" when the model has no stored info, no run id above zero or its run failed.
         /// </summary>
         public string GetEpSimResults(UIApplication uiapp)
         {
@@ -140,14 +140,14 @@ namespace EnergyCostRange
                 if (runId > 0)
                 {
                     var runStatus = _GetRunStatus(runId);
-                    // Any status other than "Finished", including "Failed", is reported to the
-                    // caller as "inprocess".
+                    // A "Failed" run leaves "" (no results); any other status than "Finished" is
+                    // reported to the caller as "inprocess".
                     if (runStatus.status.Equals("Finished"))
                     {
                         string filepath = GetECRuserFilePath();
                         results = _api.GetEpLoadsResultsZip(runId, filepath);
                     }
-                    else
+                    else if (!runStatus.status.Equals("Failed"))
                         results = "inprocess"; 
                 }
             }

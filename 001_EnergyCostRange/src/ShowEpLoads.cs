@@ -89,7 +89,11 @@ namespace EnergyCostRange
                     // The shell opens the report with the default HTML handler; this throws if the
                     // archive had no loadsreport.html.
                     Process.Start(reportFlnm);
-                    ImportEpLoadsgbXML(uiApp, gbXMLflnmRename);
+                    if (!ImportEpLoadsgbXML(uiApp, gbXMLflnmRename))
+                    {
+                        message = "Calculated Heating and Cooling Loads not imported!";
+                        return Result.Failed;
+                    }
                 }
                 else
                 {
@@ -133,8 +137,7 @@ namespace EnergyCostRange
 
             Document doc = uiApp.ActiveUIDocument.Document;
 
-            Transaction importGB = new Transaction(doc);
-
+            using (Transaction importGB = new Transaction(doc))
             try
             {
 
@@ -148,10 +151,10 @@ namespace EnergyCostRange
                 importGB.Commit();
 
             }
-            catch
+            catch (Exception ex)
             {
-                // Any import exception is logged as missing MEP access, whatever the actual cause.
-                _log.LogInfo($"Calculated Heating and Cooling Loads not imported! Import gbXML requires access to Revit MEP");
+                // The import exception's own message is logged.
+                _log.LogInfo($"Calculated Heating and Cooling Loads not imported! {ex.Message}");
 
                 if (importGB.HasStarted())
                 {

@@ -356,11 +356,12 @@ namespace InsolationAnalysis
                     catch (Exception)
                     {
                         // A write that fails deletes the partial file, so a truncated file is not
-                        // reused on the next call.
+                        // reused on the next call, and goes to the fallback below.
                         System.IO.File.Delete(weatherDataFilePath);
+                        throw;
                     }
                 }
-                // Recorded even when the write failed, so the next call with this station returns
+                // Recorded only when the file is there, so the next call with this station returns
                 // true at once.
                 m_weatherStationName = weatherStationName;
                 m_weatherDataFile = weatherDataFilePath;
@@ -619,13 +620,12 @@ namespace InsolationAnalysis
         /// <returns>Whether the default weather file is used successfully.</returns>
         public bool UseDefaultWeatherFileAndUpdateResults(Document doc)
         {
-            // The return value is ignored, so this method returns true even when the default file
-            // is missing.
-            UseDefaultWeatherFile();
+            // False when the default file is missing.
+            bool useDefault = UseDefaultWeatherFile();
             m_lastLocationLongitude = doc.SiteLocation.Longitude;
             m_lastLocationLatitude = doc.SiteLocation.Latitude;
             UpdateAnalysisResultsIfRequired(doc.ActiveView, false);
-            return true;
+            return useDefault;
         }
 
         /// <summary>

@@ -191,8 +191,10 @@ namespace InsolationAnalysis
             // The detail setting is easy to see how it works when FitToPage, but Zoom is a little complex.
             // In order to estimate the detail setting, I have to export an Image to check the final size.
             int lastPixelSize = 0;
+            int lastZoom = m_ImageExportOptions.Zoom;
+            ImageResolution lastResolution = m_ImageExportOptions.ImageResolution;
             // The test export is kept small: zoom 2 percent at 72 DPI, scaled back up by 100/2 =
-            // 50. The options keep these test values after this method returns.
+            // 50. The chosen zoom and resolution are put back after the export.
             if (m_ImageExportOptions.ZoomType == ZoomFitType.Zoom)
             {
                 m_ImageExportOptions.Zoom = 2;
@@ -202,7 +204,7 @@ namespace InsolationAnalysis
             else
             {
                 // Screen test: export at half the pixel size, then double the measured width and
-                // height.
+                // height. The requested pixel size is put back after the export.
                 m_ImageExportOptions.Zoom = 1;
                 lastPixelSize = m_ImageExportOptions.PixelSize;
                 m_ImageExportOptions.PixelSize = m_ImageExportOptions.PixelSize / 2;
@@ -219,6 +221,15 @@ namespace InsolationAnalysis
             }
 
             doc.ExportImage(m_ImageExportOptions);
+            if (m_ImageExportOptions.ZoomType == ZoomFitType.Zoom)
+            {
+                m_ImageExportOptions.Zoom = lastZoom;
+                m_ImageExportOptions.ImageResolution = lastResolution;
+            }
+            else
+            {
+                m_ImageExportOptions.PixelSize = lastPixelSize;
+            }
             bool handled = false;
             if (File.Exists(m_ImageExportOptions.FilePath))
             {
@@ -234,7 +245,13 @@ namespace InsolationAnalysis
                     // Set cacheing information
                     if (m_ImageExportOptions.ZoomType == ZoomFitType.Zoom)
                     {
+                        // The cache keeps the 72 DPI size; the estimate is scaled to the chosen
+                        // DPI as on a cached call.
                         m_LastImageSizeInfoForPrinter = imageSizeInfo;
+                        imageSizeInfo = new ImageSizeInfo();
+                        imageSizeInfo.Width = (int)(m_LastImageSizeInfoForPrinter.Width * printerZoomRatioPercentFactor);
+                        imageSizeInfo.Height = (int)(m_LastImageSizeInfoForPrinter.Height * printerZoomRatioPercentFactor);
+                        imageSizeInfo.UnCompressedImageSize = (ulong)Math.Round(m_LastImageSizeInfoForPrinter.UnCompressedImageSize * printerZoomRatioPercentFactor * printerZoomRatioPercentFactor);
                     }
                     else
                     {

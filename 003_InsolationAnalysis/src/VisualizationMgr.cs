@@ -281,6 +281,8 @@ namespace InsolationAnalysis
             }
 
             // Fetch the data from sun path engine, and update the new value to spatialField manager.
+            // A face whose update fails makes the result false; the other faces are still updated.
+            bool updated = true;
             foreach (Reference curRef in m_ViewReferenceDict[activeView.UniqueId])
             {
                 // Faces hidden in the view are not updated and keep their earlier values.
@@ -337,9 +339,11 @@ namespace InsolationAnalysis
                         }
                         catch (Autodesk.Revit.Exceptions.InternalException)
                         {
+                            updated = false;
                         }
                         catch (Exception)
                         {
+                            updated = false;
                         }
                     }
                 }
@@ -349,7 +353,7 @@ namespace InsolationAnalysis
             // sun settings.
             UpdateLegendDescription(activeView, sfm);
 
-            return true;
+            return updated;
         }
 
         /// <summary>

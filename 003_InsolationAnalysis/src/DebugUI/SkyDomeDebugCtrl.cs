@@ -46,6 +46,7 @@ namespace InsolationAnalysis.DebugUI
     {
       ShadingColors[alt, azi] = color;
 
+      ShadingBrushes[alt, azi].Dispose();
       ShadingBrushes[alt, azi] = new SolidBrush(ShadingColors[alt, azi]);
     }
 
@@ -62,14 +63,13 @@ namespace InsolationAnalysis.DebugUI
     {
       base.OnPaint(e);
 
-      e.Graphics.DrawString("N", new Font("Arial",
-        6, FontStyle.Regular), Brushes.Black, Width / 2 - 5, 0);
-      e.Graphics.DrawString("S", new Font("Arial",
-        6, FontStyle.Regular), Brushes.Black, Width / 2 - 5, Height - 10);
-      e.Graphics.DrawString("W", new Font("Arial",
-        6, FontStyle.Regular), Brushes.Black, 0, Height / 2 - 5);
-      e.Graphics.DrawString("E", new Font("Arial",
-        6, FontStyle.Regular), Brushes.Black, Width - 10, Height / 2 - 5);
+      using (Font font = new Font("Arial", 6, FontStyle.Regular))
+      {
+        e.Graphics.DrawString("N", font, Brushes.Black, Width / 2 - 5, 0);
+        e.Graphics.DrawString("S", font, Brushes.Black, Width / 2 - 5, Height - 10);
+        e.Graphics.DrawString("W", font, Brushes.Black, 0, Height / 2 - 5);
+        e.Graphics.DrawString("E", font, Brushes.Black, Width - 10, Height / 2 - 5);
+      }
 
       for (int i = 0; i < ECO_MASK_ALT_SEGMENTS; ++i)
       {
@@ -133,9 +133,17 @@ namespace InsolationAnalysis.DebugUI
           shadingPath.AddLine((float)(yStart * Math.Cos(anglestart) + centerX), (float)(yStart * Math.Sin(anglestart) + centerY),
                               (float)(yStart * Math.Cos(angleend) + centerX), (float)(yStart * Math.Sin(angleend) + centerY));
 
+          ShadingPaths[i, j]?.Dispose();
           ShadingPaths[i, j] = shadingPath;
 
+          Region oldRegion = ShadingRegions[i, j];
           ShadingRegions[i, j] = new Region(shadingPath);
+          // The hovered cell moves to its rebuilt region before the old one is disposed.
+          if (oldRegion != null && oldRegion == m_Region)
+          {
+            m_Region = ShadingRegions[i, j];
+          }
+          oldRegion?.Dispose();
         }
       }
 
@@ -149,7 +157,7 @@ namespace InsolationAnalysis.DebugUI
 
       Region regionNew = null;
       double dValue = 0;
-      Graphics g = Graphics.FromHwnd(Handle);
+      using Graphics g = Graphics.FromHwnd(Handle);
 
       bool isFound = false;
       for (int i = 0; i < ECO_MASK_ALT_SEGMENTS; ++i)
