@@ -100,4 +100,18 @@ public class ThresholdResultsTests : IDisposable
         Assert.Equal("L1 50", levels.GetCellText(1, 0) + " " + levels.GetCellText(1, 1));
         Assert.Contains("80% of area in the morning, 60% in the afternoon, 50% at both", schedules[0].GetTableData().GetSectionData(SectionType.Header).GetCellText(2, 0));
     }
+
+    [Fact]
+    public void ModelLookupsOfAbsentOrInvalidValuesGiveNothing()
+    {
+        string model = Path.Combine(_dir, "model.xml");
+        File.WriteAllText(model, @"<Model><Level Id=""1"" Name=""L1"" Elevation=""0""/><Room Id=""2"" Name=""Office"" Level=""1"" Number=""101""/></Model>");
+        var app = new Autodesk.Revit.ApplicationServices.Application();
+        Document doc = Document.Open(app, model, false);
+        var room = (Autodesk.Revit.DB.Architecture.Room)doc.GetElement(new ElementId(2));
+        var uiApp = new Autodesk.Revit.UI.UIApplication(app) { ActiveUIDocument = new Autodesk.Revit.UI.UIDocument(doc) };
+        Assert.Null(ModelUtil.GetTheElement(uiApp, room.Id, typeof(Level)));
+        Assert.Equal("", ModelUtil.GetParameterName(room, BuiltInParameter.ROOM_PHASE));
+        Assert.False(SharedParamUtil.GetAutomatedShades(room));
+    }
 }

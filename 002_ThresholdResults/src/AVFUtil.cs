@@ -225,6 +225,7 @@ namespace ThresholdResults
                     {
                         AnalysisResultSchema resultSchema = sfm.GetResultSchema(index);
                         if (resultSchema.Name.Contains(Properties.Resources.DaylightingResultsAVF) ||
+                            resultSchema.Name.Contains(Properties.Resources.DaylightFactorResultsAVF) ||
                             resultSchema.Name.Contains(Properties.Resources.SolarAccessResultsAVF) ||
                             resultSchema.Name.Contains(Properties.Resources.SDAViewResultsAVF) ||
                             resultSchema.Name.Contains(Properties.Resources.SDAPlanResultsAVF))
@@ -264,10 +265,13 @@ namespace ThresholdResults
                         // substring, because the level name and elevation are appended after the
                         // prefix.
                         if (resultSchema.Name.Contains(Properties.Resources.DaylightingResultsAVF) ||
+                            resultSchema.Name.Contains(Properties.Resources.DaylightFactorResultsAVF) ||
                             resultSchema.Name.Contains(Properties.Resources.SolarAccessResultsAVF) ||
                             resultSchema.Name.Contains(Properties.Resources.SDAViewResultsAVF) ||
                             resultSchema.Name.Contains(Properties.Resources.SDAPlanResultsAVF))
                             nameNum = resultSchema.Name.LastIndexOf('_');
+                        else
+                            nameNum = 0;
                         if (nameNum > 0)
                         {
                             // double.Parse throws if the text after '_' is not a number. The catch

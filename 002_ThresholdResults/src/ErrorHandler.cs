@@ -98,11 +98,12 @@ namespace ThresholdResults
 
             td.MainInstruction = this.ErrorMainInstruction;
 
-            // This writes the newline back into the property, so each further call adds one more
-            // trailing line break before the items.
-            if (!string.IsNullOrEmpty(ErrorMainContent))
-                ErrorMainContent += "\n";
-            td.MainContent = ErrorMainContent + ErrorContent();
+            // The newline goes on a copy, so the stored main content stays as set and each call
+            // puts one line break before the items.
+            string mainContent = ErrorMainContent;
+            if (!string.IsNullOrEmpty(mainContent))
+                mainContent += "\n";
+            td.MainContent = mainContent + ErrorContent();
             // The button instructions go on a line of their own after the items, and only when
             // some are set.
             td.MainContent += string.IsNullOrEmpty(ErrorButtonInstructions) ? "" : "\n" + ErrorButtonInstructions;

@@ -168,12 +168,11 @@ namespace ThresholdResults
                 else
                 {
                     aseParam.Set(Resources.Yes);
-                    if (bothParam != null)
+                    if (bothParam != null && sdaParam != null)
                     {
                         // Only the ASE check passes through, so the combined rating copies
-                        // whatever SDA rating was written above; sdaParam is read here without a
-                        // null check, so a room that has the ASE parameter but not the SDA one
-                        // throws at this point.
+                        // whatever SDA rating was written above; a room without the SDA parameter
+                        // has none to copy.
                         bothParam.Set(sdaParam.AsString());
                     }
                 }
@@ -212,9 +211,8 @@ namespace ThresholdResults
         {
             bool retVal = false;
             Autodesk.Revit.DB.Parameter autoShadesParam = room.LookupParameter(Resources.AutomatedShadesText);
-            // Unlike the other getters, this one does not check the parameter for null, so a room
-            // without the automated shades parameter throws instead of returning false.
-            if (1 == autoShadesParam.AsInteger())
+            // A room without the automated shades parameter has no automated shades.
+            if (null != autoShadesParam && 1 == autoShadesParam.AsInteger())
             {
                 retVal = true;
             }

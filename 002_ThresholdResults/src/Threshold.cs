@@ -249,11 +249,11 @@ namespace ThresholdResults
 
       FilteredElementCollector fecLinks = new FilteredElementCollector(uiDoc.Document).OfCategory(BuiltInCategory.OST_RvtLinks);
 
-      // Linked documents are searched before the active one. Ids are only unique within one
-      // document, so the same id in a link wins over the active document's element.
+      // Linked documents are searched only when the active one does not hold the id. Ids are only
+      // unique within one document, so the active document's element wins over the same id in a link.
       foreach (Document d in app.Documents)
       {
-        if (d.IsLinked)
+        if (d.IsLinked && uiDoc.Document.GetElement(elId) == null)
         {
           e = d.GetElement(elId);
           if (e != null)
@@ -283,7 +283,7 @@ namespace ThresholdResults
     {
       UIDocument uiDoc = uiApp.ActiveUIDocument;
       Application app = uiApp.Application;
-      // Unlike the overload above, the active document is checked first here.
+      // As in the overload above, the active document is checked first.
       Element e = uiDoc.Document.GetElement(elId);
 
       // The exact runtime type must match, so a subclass of elType does not count.
@@ -306,7 +306,8 @@ namespace ThresholdResults
         }
       }
 
-      return e;
+      // No document holds an element of the exact type for this id.
+      return null;
     }
 
     /// <summary>
@@ -343,6 +344,7 @@ namespace ThresholdResults
       surveyPoint = new XYZ(0d, 0d, 0d);
       projctAngle = 0d;
       surveyAngle = 0d;
+      bool surveyFound = false;
 
       foreach (Element e in new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_ProjectBasePoint).ToElements())
       {
@@ -359,6 +361,7 @@ namespace ThresholdResults
 
             surveyAngle = angle;
             surveyPoint = new XYZ(sptX, sptY, sptZ);
+            surveyFound = true;
           }
           else
           {
@@ -370,7 +373,8 @@ namespace ThresholdResults
             projctAngle = angle;
             projctPoint = new XYZ(pptX, pptY, pptZ);
 
-            if (projctPoint != null && surveyPoint != null)
+            // Both points are found once the survey point has been read too.
+            if (surveyFound)
             {
               break;
             }
@@ -413,7 +417,8 @@ namespace ThresholdResults
         if (param != null)
         {
           ElementId id_val = param.AsElementId();
-          id_name = el.Document.GetElement(id_val).Name;
+          // An invalid or empty id holds no element, so the name stays empty.
+          id_name = el.Document.GetElement(id_val)?.Name ?? "";
         }
       }
       return id_name;
