@@ -123,4 +123,18 @@ public class ThresholdResultsTests : IDisposable
         Array.Sort(points);
         Assert.Equal("5,0,1 1,1,1 2,1,1 0,0,2 0,0,3", string.Join(" ", points.Select(p => $"{p.Location.X},{p.Location.Y},{p.Location.Z}")));
     }
+
+    [Fact]
+    public void ModelLookupsOfAbsentOrInvalidValuesGiveNothing()
+    {
+        string model = Path.Combine(_dir, "model.xml");
+        File.WriteAllText(model, @"<Model><Level Id=""1"" Name=""L1"" Elevation=""0""/><Room Id=""2"" Name=""Office"" Level=""1"" Number=""101""/></Model>");
+        var app = new Autodesk.Revit.ApplicationServices.Application();
+        Document doc = Document.Open(app, model, false);
+        var room = (Autodesk.Revit.DB.Architecture.Room)doc.GetElement(new ElementId(2));
+        var uiApp = new Autodesk.Revit.UI.UIApplication(app) { ActiveUIDocument = new Autodesk.Revit.UI.UIDocument(doc) };
+        Assert.Null(ModelUtil.GetTheElement(uiApp, room.Id, typeof(Level)));
+        Assert.Equal("", ModelUtil.GetParameterName(room, BuiltInParameter.ROOM_PHASE));
+        Assert.False(SharedParamUtil.GetAutomatedShades(room));
+    }
 }
