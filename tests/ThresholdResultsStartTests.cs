@@ -25,6 +25,8 @@ public class ThresholdResultsStartTests : IDisposable
 {
     readonly string _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "trs-" + Guid.NewGuid().ToString("N"))).FullName;
     readonly List<Form> _forms = new List<Form>();
+    /// <summary>The texts of each of _forms, read when it opened (a closed dialog is disposed).</summary>
+    readonly List<string> _texts = new List<string>();
     Result _result;
     string _message = "";
 
@@ -47,7 +49,7 @@ public class ThresholdResultsStartTests : IDisposable
             Form top = System.Windows.Forms.Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Assembly == typeof(ShowResults).Assembly);
             if (top == null) return;
             if (_forms.Count == 0 && clicks.Length > 0) top.BeginInvoke((Action)(() => { foreach (string c in clicks) Press(top, c); clicksDone = true; }));
-            if (!_forms.Contains(top)) _forms.Add(top);
+            if (!_forms.Contains(top)) { _forms.Add(top); _texts.Add(Texts(top)); }
             else if (top != _forms[0] || clicks.Length == 0 || clicksDone) top.Close();
         };
         timer.Start();
@@ -89,7 +91,7 @@ public class ThresholdResultsStartTests : IDisposable
         Assert.Equal(Result.Succeeded, _result);
         Assert.Equal(new[] { typeof(SummaryFormSDA), typeof(PointsAltFormSda), typeof(PointsFormSda), typeof(ThresholdsDlg) }, _forms.Select(f => f.GetType()));
         Assert.Contains("25% of building area meets sDA and ASE", Texts(_forms[0]));
-        Assert.Contains("2 Points", Texts(_forms[1]));
+        Assert.Contains("2 Points", _texts[1]);
         Assert.Equal(32, StoredPoints(doc, AnalysisType.sDA).Count);
         Assert.Equal("75 No 50 Yes", string.Join(" ", Param(doc, 7, "sDA Percent Value"), Param(doc, 7, "ASE Pass"), Param(doc, 8, "sDA Percent Value"), Param(doc, 8, "ASE Pass")));
         Assert.Equal("Level 1 Office 101 100 1 75 3 25 No 50 0", Row(doc, "Daylighting Analysis - sDA and ASE Room Schedule", 1));

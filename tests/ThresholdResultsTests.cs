@@ -100,4 +100,37 @@ public class ThresholdResultsTests : IDisposable
         Assert.Equal("L1 50", levels.GetCellText(1, 0) + " " + levels.GetCellText(1, 1));
         Assert.Contains("80% of area in the morning, 60% in the afternoon, 50% at both", schedules[0].GetTableData().GetSectionData(SectionType.Header).GetCellText(2, 0));
     }
+
+    /// <summary>Downloads one LEED v4 job per floor id over the model's elements: the 2 by 2 grid of Download at 500 lux.</summary>
+    AnalysisRunInfoLive DownloadOver(string elements, params int[] floors)
+    {
+        string exr = Path.Combine(_dir, "job.exr"), model = Path.Combine(_dir, "model.xml");
+        File.WriteAllText(exr, "plane,0,2,2\n0,0,position,1,1,3\n0,1,position,3,1,3\n1,0,position,1,3,3\n1,1,position,3,3,3\n0,0,result,500\n0,1,result,500\n1,0,result,500\n1,1,result,500\nplane,1,2,2\n0,0,result,500\n");
+        File.WriteAllText(model, "<Model><Level Id=\"1\" Name=\"L1\" Elevation=\"0\"/>" + elements + "</Model>");
+        Document doc = Document.Open(new Autodesk.Revit.ApplicationServices.Application(), model, false);
+        var run = new AnalysisRunInfoLive("guid", 1) { AnalysisType = AnalysisType.LEEDv40, JobQuality = CCManager.AnalysisQuality.Normal, MinThreshold = 300, MaxThreshold = 3000,
+            FloorJobsInfos = floors.Select(f => new FloorJobInfo("j" + f, new ElementId(f), 2, "", exr, false)).ToList() };
+        new DaylightingResultsManager(doc, run, null).DownloadAndStorePointsResults(false);
+        return run;
+    }
+
+    [Fact]
+    public void LevelAveragesCountOnlyRoomsWithResults()
+    {
+        string include = $@"<Parameter Name=""{ThresholdResults.Resources.DaylightingText}"" Type=""Integer"" Value=""1"" Guid=""6b0e4a64-8c52-4d1a-9d2e-3f7c1b5a9e10""/>"
+            + @"<Parameter Name=""Automated Shades"" Type=""Integer"" Value=""0""/>";
+        var run = DownloadOver($@"<Floor Id=""3"" Name=""F"" Level=""1"" Outline=""0,0 8,0 8,4 0,4""/><Room Id=""7"" Name=""A"" Level=""1"" Boundary=""0,0 4,0 4,4 0,4"">{include}</Room>
+<Room Id=""8"" Name=""B"" Level=""1"" Boundary=""4,0 8,0 8,4 4,4"">{include}</Room>", 3);
+        run.ResultsDataMgr.InitResults(run, out _, null, false);
+        run.ResultsDataMgr.CalcRoomResults(run);
+        run.ResultsDataMgr.CalcWholeBuildingResults(run);
+        Assert.Equal((500.0, 16.0, 32.0), (run.LevelResults[1][LAUtility.Resources.AMAverage], run.LevelResults[1][LAUtility.Resources.FloorAreaIncluded], run.LevelResults[1][LAUtility.Resources.TotalFloorArea]));
+    }
+
+    [Fact]
+    public void DownloadTakesAFloorWithoutALevel()
+    {
+        var run = DownloadOver(@"<Floor Id=""3"" Name=""F"" Level=""1"" Outline=""0,0 4,0 4,4 0,4""/><Floor Id=""4"" Name=""No level"" Outline=""0,0 4,0 4,4 0,4""/>", 3, 4);
+        Assert.Equal(4, run.ResultsDataMgr.GetLevelResultPoints(new ElementId(1)).Count);
+    }
 }

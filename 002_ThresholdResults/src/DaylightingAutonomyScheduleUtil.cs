@@ -182,7 +182,7 @@ namespace ThresholdResults
                 }
                 else
                 {
-                    RDALogger.LogMessage(RDALogger.MainLog, "Existing schedule found: " + ViewDDS.Name, 1);
+                    RDALogger.LogMessage(RDALogger.MainLog, "No Room ViewSchedule found or created.", 1);
                 }
             }
             catch

@@ -680,8 +680,9 @@ namespace ThresholdResults
 
         /// <summary>
         /// Room data is updated for every analysis type. Floor and level parameters are written
-        /// only for the threshold-based types (Custom, Daylight Factor, LEED). The boolean results
-        /// of the helpers are ignored; the method returns false only if one of them throws.
+        /// only for the threshold-based types (Custom, Daylight Factor, LEED). The method returns
+        /// false when the room or floor writer fails or a helper throws; the level writer's result
+        /// is ignored.
         /// </summary>
         public bool UpdateResultData(bool updateDataForSchedules)
         {
@@ -694,14 +695,14 @@ namespace ThresholdResults
             {
                 if (updateDataForSchedules)
                 {
-                    UpdateDaylightingRoomData();
+                    result = UpdateDaylightingRoomData();
                     switch (_runJobsInfo.AnalysisType)
                     {
                         case AnalysisType.Custom:
                         case AnalysisType.DaylightFactor:
                         case AnalysisType.LEED2009:
                         case AnalysisType.LEEDv40:
-                            UpdateDaylightingFloorData();
+                            result = UpdateDaylightingFloorData() && result;
                             UpdateDaylightingLevelData();
                             break;
                     }
@@ -946,8 +947,8 @@ namespace ThresholdResults
         }
 
         /// <summary>
-        /// Writes floor parameters for every floor that has results, in one transaction. The return
-        /// value is always false, whatever the outcome.
+        /// Writes floor parameters for every floor that has results, in one transaction. Returns
+        /// true once it is committed, false when it was rolled back.
         /// </summary>
         private bool UpdateDaylightingFloorData()
         {
@@ -995,6 +996,7 @@ namespace ThresholdResults
                     }
                 }
                 floorTx.Commit();
+                fDataUpdated = true;
             }
             catch
             {

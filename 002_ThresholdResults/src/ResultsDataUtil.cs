@@ -619,9 +619,9 @@ namespace ThresholdResults {
 
         public ElementId GetFloorLevel(Floor floor) {
             ElementId levelId = floor.LevelId;
-            if(levelId == ElementId.InvalidElementId) {
-                // This lookup depends on the floor being present in floorLevelMap, which
-                // MapLevelsAndFloors fills only for floors with a valid LevelId.
+            // MapLevelsAndFloors fills floorLevelMap only for floors with a valid LevelId, so a
+            // floor without a level that is not in the map keeps InvalidElementId.
+            if(levelId == ElementId.InvalidElementId && floorLevelMap != null && floorLevelMap.ContainsKey(floor.Id)) {
                 levelId = floorLevelMap[floor.Id];
             }
             return levelId;
@@ -759,8 +759,9 @@ namespace ThresholdResults {
         }
 
         public bool IsPointWithinDistOfFaceEdges(Face face, XYZ pt) {
-            XYZ facePt = face.Project(pt).XYZPoint;
-            if(face != null) {
+            IntersectionResult projection = (face != null) ? face.Project(pt) : null;
+            if(projection != null) {
+                XYZ facePt = projection.XYZPoint;
                 foreach(CurveLoop curveLoop in face.GetEdgesAsCurveLoops()) {
                     foreach(Curve curve in curveLoop) {
                         // The distance is measured from the point projected onto the face, so
@@ -1902,8 +1903,10 @@ namespace ThresholdResults {
                 }
             }
 
-            runJobsInfo.WholeBuildingResults[AnalysisInfo.SolarAccessPercentPassing] = (double)solarAccessYesCount / (double)numPlacedRooms * 100.0;
-            runJobsInfo.WholeBuildingResults[AnalysisInfo.SolarAccessPercentAtZero] = (double)atZero / (double)numPlacedRooms * 100.0;
+            if(numPlacedRooms > 0) {
+                runJobsInfo.WholeBuildingResults[AnalysisInfo.SolarAccessPercentPassing] = (double)solarAccessYesCount / (double)numPlacedRooms * 100.0;
+                runJobsInfo.WholeBuildingResults[AnalysisInfo.SolarAccessPercentAtZero] = (double)atZero / (double)numPlacedRooms * 100.0;
+            }
         }
 
         public List<RefObject> GetFloorDataForXML(IList<ElementId> floorIds) {
@@ -1912,7 +1915,7 @@ namespace ThresholdResults {
                 RefObject refObject = new RefObject();
                 refObject.ObjectId = floorId.IntegerValue.ToString();
                 Floor floor = _revitDocument.GetElement(floorId) as Floor;
-                refObject.ObjectType = floor.Category.ToString();
+                refObject.ObjectType = floor.Category.Name;
                 refObject.ObjectName = floor.Name;
                 refObject.LevelId = floor.LevelId.IntegerValue.ToString();
 

@@ -255,7 +255,7 @@ namespace ThresholdResults
                 {
                     // This log line runs when the schedule exists and no clear was asked for, so
                     // the schedule is left as it is.
-                    RDALogger.LogMessage(RDALogger.MainLog, "Existing schedule null or we're not clearing the schedule: " + roomSchedule.Name, StackInsert.After);
+                    RDALogger.LogMessage(RDALogger.MainLog, "Existing schedule null or we're not clearing the schedule: " + roomSchedule?.Name, StackInsert.After);
                 }
             }
             catch
@@ -547,6 +547,10 @@ namespace ThresholdResults
                     // new parameter values.
                     schedule.RefreshData();
                     this.UpdateScheduleHeader(schedule, runJobsInfo, percentPassed);
+                }
+                else
+                {
+                    result = false;
                 }
             }
             catch

@@ -25,6 +25,7 @@ namespace ThresholdResults
     /// cursor on the points label.
     /// </summary>
     private bool altPointsNote;
+    private ToolTip pointsLinkToolTip;
     public int pctBldgAreaFailingAse = 20;
     public int pctRoomAreasFailingASE = 20;
     private int thresholdSdaIll = 300;
@@ -174,8 +175,9 @@ namespace ThresholdResults
         if (percentBldgAreaPassingBoth < thresholdSdaPt3)
         {
           pointsLabelLink.Visible = true;
-          ToolTip toolTip = new ToolTip();
-          toolTip.SetToolTip(pointsLabelLink, "Alternate points calc may be possible");
+          if (pointsLinkToolTip == null)
+            pointsLinkToolTip = new ToolTip(components = components ?? new System.ComponentModel.Container());
+          pointsLinkToolTip.SetToolTip(pointsLabelLink, "Alternate points calc may be possible");
           altPointsNote = true;
           // Returning here keeps altPointsNote true, which is what lets the points label and link
           // open the alternate dialog and show the help cursor.
@@ -313,6 +315,7 @@ namespace ThresholdResults
           percentAreaRooms3ptsTxt.ForeColor = System.Drawing.Color.Black;
           percentAreaRoomsFailingASETxt.ForeColor = System.Drawing.Color.Black;
         }
+        dialog.Dispose();
       }
     }
 
@@ -340,7 +343,8 @@ namespace ThresholdResults
                           thresholdAseFal, altPointsUse);
 
       IntPtr hwndMainWindow = Process.GetCurrentProcess().MainWindowHandle;
-      dialog.ShowDialog(new JtWindowHandle(hwndMainWindow));
+      using (dialog)
+        dialog.ShowDialog(new JtWindowHandle(hwndMainWindow));
     }
 
     private void tipsButton_MouseEnter(object sender, System.EventArgs e)
@@ -364,7 +368,8 @@ namespace ThresholdResults
                                                thresholdSdaIll, thresholdSdaPct,
                                                thresholdAseIll, thresholdAseHrs);
       IntPtr hwndMainWindow = Process.GetCurrentProcess().MainWindowHandle;
-      dialog.ShowDialog(new JtWindowHandle(hwndMainWindow));
+      using (dialog)
+        dialog.ShowDialog(new JtWindowHandle(hwndMainWindow));
 
       // Cancelling stops the form from entering its built-in context-help mode after the
       // thresholds dialog closes.
@@ -377,7 +382,8 @@ namespace ThresholdResults
                                                thresholdSdaIll, thresholdSdaPct,
                                                thresholdAseIll, thresholdAseHrs);
       IntPtr hwndMainWindow = Process.GetCurrentProcess().MainWindowHandle;
-      dialog.ShowDialog(new JtWindowHandle(hwndMainWindow));
+      using (dialog)
+        dialog.ShowDialog(new JtWindowHandle(hwndMainWindow));
     }
 
     private void thresholdsPictureBox_MouseEnter(object sender, System.EventArgs e)
