@@ -141,4 +141,15 @@ public class ThresholdResultsStartTests : IDisposable
         if (notice != null) Assert.Contains(TaskDialog.Shown, d => d[1] == notice);
         Assert.Empty(StoredPoints(doc, AnalysisType.LEEDv40));
     }
+
+    [Fact]
+    public void PlanIsMadeWhenThe3DViewHasNoPhaseFilter()
+    {
+        string model = Path.Combine(_dir, "nofilter.xml");
+        File.WriteAllText(model, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "../../../../examples/002/illuminance.xml"))
+            .Replace("Name=\"Daylighting Analysis 3D\" Phase=\"3\" PhaseFilter=\"4\"", "Name=\"Daylighting Analysis 3D\" Phase=\"3\""));
+        Document doc = Run(model);
+        Assert.Equal(Result.Succeeded, _result);
+        Assert.Equal("4000,2500,4000", Values(doc, true, 0, 0));
+    }
 }

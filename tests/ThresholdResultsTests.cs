@@ -100,4 +100,50 @@ public class ThresholdResultsTests : IDisposable
         Assert.Equal("L1 50", levels.GetCellText(1, 0) + " " + levels.GetCellText(1, 1));
         Assert.Contains("80% of area in the morning, 60% in the afternoon, 50% at both", schedules[0].GetTableData().GetSectionData(SectionType.Header).GetCellText(2, 0));
     }
+
+    [Fact]
+    public void DesignOptionsAreReadWithTheirSetsTitleAndPrimaryOption()
+    {
+        string model = Path.Combine(_dir, "model.xml");
+        File.WriteAllText(model, @"<Model><View3D Id=""1"" Name=""3D""/><Element Id=""2"" Name=""Set A"" Title=""Set A"" PrimaryOption=""3""/>
+<DesignOption Id=""3"" Name=""One"" Set=""2"" Primary=""true""/><DesignOption Id=""4"" Name=""Two"" Set=""2""/></Model>");
+        Document doc = Document.Open(new Autodesk.Revit.ApplicationServices.Application(), model, false);
+        var options = ViewUtil.GetDocumentDesignOptions((View3D)doc.GetElement(new ElementId(1)));
+        Assert.Equal(new[] { "Set A/One/True", "Set A/Two/False" }, options.Select(o => $"{o.setName}/{o.optionName}/{o.isPrimary}"));
+    }
+
+    [Fact]
+    public void CsvPointsFailingToBeWrittenAreShownToTheUser()
+    {
+        string name = "trr-" + Guid.NewGuid().ToString("N");
+        string blocked = Directory.CreateDirectory(Path.Combine(LAUtility.LARInfoFileMgr.GetDefaultLAPath(), name + "__FloorPoints_s.csv")).FullName;
+        try
+        {
+            ExportUtil.WriteListsToCsv(name, "s", false, new List<List<string>> { new List<string> { "1" } }, new List<List<string>>(), new List<List<string>>());
+            Assert.Contains(Autodesk.Revit.UI.TaskDialog.Shown.ToList(), d => d[1].StartsWith(ThresholdResults.Resources.WarnFailedSPD));
+        }
+        finally { Directory.Delete(blocked); }
+    }
+
+    /// <summary>A run of three times under a comma-decimal culture: points hold the first two times' values.</summary>
+    [Fact]
+    public void CsvOfAllEnvironmentsLinesUpItsHeaderAndRowsInAnyCulture()
+    {
+        string model = Path.Combine(_dir, "model.xml");
+        File.WriteAllText(model, "<Model><Level Id=\"1\" Name=\"L1\" Elevation=\"0\"/></Model>");
+        Document doc = Document.Open(new Autodesk.Revit.ApplicationServices.Application(), model, false);
+        var run = new AnalysisRunInfoLive("guid", 1) { AnalysisType = AnalysisType.Custom, UserDefinedTimes = true,
+            Environments = new[] { "9", "12", "15" }.Select(h => new InsightRaaS.Environment { Time = "2024-09-21 " + h + ":00:00" }).ToList() };
+        run.ResultsDataMgr = new ResultsDataUtil(doc);
+        run.ResultsDataMgr.SetLevelResults(new List<ResultPointBase> { new DaylightingResultPoint(new XYZ(1.5, 2.25, 3), 100.5, 200) }, new ElementId(1));
+        var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+        System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            string[] lines = ExportUtil.FormatResultsForCsv(doc, run).Split(new[] { Environment.NewLine }, StringSplitOptions.None);
+            Assert.Equal(6, lines[0].Split(',').Length);
+            Assert.Equal("L1,1.5,2.25,3,100.5,200", lines[1]);
+        }
+        finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+    }
 }

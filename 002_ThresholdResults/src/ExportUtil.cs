@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -90,8 +91,9 @@ namespace ThresholdResults
         }
 
         /// <summary>
-        /// Time headers are added only for these four types, and only when there are exactly two
-        /// environments; every other case leaves the header list empty.
+        /// Time headers are added only for these four types, and only when there are at least two
+        /// environments (the first two, whose values the points hold); every other case leaves the
+        /// header list empty.
         /// </summary>
         public static void SaveLARResultToCSV(Document doc, AnalysisRunInfoLive runJobsInfo, string userDir = "")
         {
@@ -108,7 +110,7 @@ namespace ThresholdResults
                 case AnalysisType.DaylightFactor:
                 case AnalysisType.LEED2009:
                 case AnalysisType.LEEDv40:
-                    if (runJobsInfo.Environments.Count == 2)
+                    if (runJobsInfo.Environments.Count >= 2)
                     {
                         headerList.Add(runJobsInfo.Environments[0].Time);
                         headerList.Add(runJobsInfo.Environments[1].Time);
@@ -133,8 +135,8 @@ namespace ThresholdResults
         }
 
         /// <summary>
-        /// Unlike SaveLARResultToCSV, this one builds a header for every environment, and it also
-        /// adds the run data to the result object.
+        /// Unlike SaveLARResultToCSV, this one builds a header for each environment the points hold
+        /// (up to the first two), and it also adds the run data to the result object.
         /// </summary>
         public static void SaveLARResultAllToCSV(Document doc, AnalysisRunInfoLive runJobsInfo, string userDir = "")
         {
@@ -388,8 +390,15 @@ namespace ThresholdResults
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                RDALogger.LogMessage(RDALogger.MainLog, "**CSV export failed.", RDALogger.LogType.Error);
+
+                // As for a failed SPD export, the user sees a dialog holding the exception message.
+                Autodesk.Revit.UI.TaskDialog mainDialog = new Autodesk.Revit.UI.TaskDialog(Properties.Resources.Title);
+                mainDialog.TitleAutoPrefix = false;
+                mainDialog.MainInstruction = Properties.Resources.WarnFailedSPD + " " + ex.Message;
+                mainDialog.Show();
             }
         }
 
@@ -423,25 +432,29 @@ namespace ThresholdResults
                     // there might not be any analysis results for a level; if so, just move to the next analysis level
                     if (null != ptResults)
                     {
-                        // Coordinates use the default ToString, so the number of decimals is not
-                        // fixed, unlike the F2 format in AddResultsToLists.
+                        // Coordinates use the general format of the invariant culture, so the
+                        // number of decimals is not fixed, unlike the F2 format in AddResultsToLists.
                         foreach (DaylightingResultPoint ptResult in ptResults)
                         {
-                            resultsLines.Add(string.Format("{0},{1},{2},{3},{4},{5}",
+                            resultsLines.Add(string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3},{4},{5}",
                                 level.Name,
-                                ptResult.Location.X.ToString(),
-                                ptResult.Location.Y.ToString(),
-                                ptResult.Location.Z.ToString(),
+                                ptResult.Location.X.ToString(CultureInfo.InvariantCulture),
+                                ptResult.Location.Y.ToString(CultureInfo.InvariantCulture),
+                                ptResult.Location.Z.ToString(CultureInfo.InvariantCulture),
                                 ptResult.Illuminance1, ptResult.Illuminance2));
                         }
                     }
                 }
 
-                // Any exception above makes the method return an empty string, even when rows were
-                // already built.
+                // Any exception above is logged and passed on to the caller, so no empty or partial
+                // table is returned.
                 strLine = string.Join(System.Environment.NewLine, resultsLines);
             }
-            catch { }
+            catch (Exception ex)
+            {
+                RDALogger.LogMessage(RDALogger.MainLog, string.Format(Properties.Resources.ExceptionLogMessage, ex.Message), RDALogger.LogType.Error);
+                throw;
+            }
 
             return strLine;
         }
@@ -477,11 +490,11 @@ namespace ThresholdResults
                     {
                         foreach (DaylightingResultPoint ptResult in ptResults)
                         {
-                            resultsLines.Add(string.Format("{0},{1},{2},{3},{4},{5}",
+                            resultsLines.Add(string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3},{4},{5}",
                                 level.Name,
-                                ptResult.Location.X.ToString(),
-                                ptResult.Location.Y.ToString(),
-                                ptResult.Location.Z.ToString(),
+                                ptResult.Location.X.ToString(CultureInfo.InvariantCulture),
+                                ptResult.Location.Y.ToString(CultureInfo.InvariantCulture),
+                                ptResult.Location.Z.ToString(CultureInfo.InvariantCulture),
                                 ptResult.Illuminance1, ptResult.Illuminance2));
                         }
                     }
@@ -489,7 +502,11 @@ namespace ThresholdResults
 
                 strLine = string.Join(System.Environment.NewLine, resultsLines);
             }
-            catch { }
+            catch (Exception ex)
+            {
+                RDALogger.LogMessage(RDALogger.MainLog, string.Format(Properties.Resources.ExceptionLogMessage, ex.Message), RDALogger.LogType.Error);
+                throw;
+            }
 
             return strLine;
         }
@@ -506,7 +523,9 @@ namespace ThresholdResults
                 // Standard times are used only for the LEED types when the run has no user-defined
                 // times.
                 bool useStandardTimes = !runJobsInfo.UserDefinedTimes && (runJobsInfo.AnalysisType == AnalysisType.LEED2009 || runJobsInfo.AnalysisType == AnalysisType.LEEDv40);
-                foreach (InsightRaaS.Environment env in runJobsInfo.Environments)
+                // Each point holds the values of the first two environments only, so only their
+                // times are headers.
+                foreach (InsightRaaS.Environment env in runJobsInfo.Environments.Take(2))
                 {
                     string model = env.SkyModel.Type;
 
@@ -534,11 +553,11 @@ namespace ThresholdResults
                     {
                         foreach (DaylightingResultPoint ptResult in ptResults)
                         {
-                            resultsLines.Add(string.Format("{0},{1},{2},{3},{4},{5}",
+                            resultsLines.Add(string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3},{4},{5}",
                                 level.Name,
-                                ptResult.Location.X.ToString(),
-                                ptResult.Location.Y.ToString(),
-                                ptResult.Location.Z.ToString(),
+                                ptResult.Location.X.ToString(CultureInfo.InvariantCulture),
+                                ptResult.Location.Y.ToString(CultureInfo.InvariantCulture),
+                                ptResult.Location.Z.ToString(CultureInfo.InvariantCulture),
                                 ptResult.Illuminance1, ptResult.Illuminance2));
                         }
                     }
@@ -546,7 +565,11 @@ namespace ThresholdResults
 
                 strLine = string.Join(System.Environment.NewLine, resultsLines);
             }
-            catch { }
+            catch (Exception ex)
+            {
+                RDALogger.LogMessage(RDALogger.MainLog, string.Format(Properties.Resources.ExceptionLogMessage, ex.Message), RDALogger.LogType.Error);
+                throw;
+            }
 
             return strLine;
         }

@@ -369,9 +369,9 @@ namespace ThresholdResults
         public static void SetPhaseFilterForView(View view, View viewMatch)
         {
             var phaseFilter = GetPhaseFilterForView(viewMatch);
-            // GetPhaseFilterForView returns null for "<No Filters>", so a match view without a
-            // phase filter makes .Id throw here.
-            SetPhaseFilterForView(view, phaseFilter.Id);
+            // GetPhaseFilterForView returns null for "<No Filters>"; an invalid id then leaves the
+            // view's phase filter as it is.
+            SetPhaseFilterForView(view, phaseFilter != null ? phaseFilter.Id : ElementId.InvalidElementId);
         }
 
         public static void SetPhaseFilterForView(View view, ElementId phaseFilterId = null)
@@ -1004,9 +1004,8 @@ namespace ThresholdResults
                     ElementId newId = opt.Id;
                     string optName = opt.get_Parameter(BuiltInParameter.OPTION_NAME).AsString();
                     var setId = opt.get_Parameter(BuiltInParameter.OPTION_SET_ID).AsElementId();
-                    // The cast throws if the set element is not a DesignOption. The catch below
-                    // then returns only the options gathered so far.
-                    DesignOption setEl = (DesignOption)doc.GetElement(setId);
+                    // The option set is an element of its own, not a DesignOption.
+                    Element setEl = doc.GetElement(setId);
                     string set = setEl.get_Parameter(BuiltInParameter.OPTION_SET_TITLE).AsString();
                     // An option is primary when its set's OPTION_SET_PRIMARY value equals the
                     // option's own id. Each option's set is read from the set element, so exactly
@@ -1364,62 +1363,46 @@ namespace ThresholdResults
             RDALogger.LogMessage(RDALogger.MainLog,
                 MethodBase.GetCurrentMethod().Name + "for " + levelColl.Count + " Levels", 0);
 
-            // for each level, find or create a plan - make sure the plan is found/created for third party analysis
-            foreach (Level curLevel in levelColl)
+            try
             {
-                // do not need to check levels to see if they have Rooms, Results code does
-                bool levelNoRooms = false;
-                // parameter setting needs to occure on new and existing ViewPlans, so fake an array we can check with
-                bool viewExists = false;
-
-                // check levels first
-                string planViewName = String.Format(Resources.ViewPlanNameNew, Resources.ViewNamePrefix, curLevel.Name);
-
-                // All views with the generated name are updated, so duplicate names each get the
-                // phase, filter and option checks.
-                List<ViewPlan> viewsByName = tvfCollector.Where(element => element.Name == planViewName).Cast<ViewPlan>().ToList();
-                if (viewsByName.Count > 0)
+                // for each level, find or create a plan - make sure the plan is found/created for third party analysis
+                foreach (Level curLevel in levelColl)
                 {
-                    viewExists = true;
-                }
+                    // do not need to check levels to see if they have Rooms, Results code does
+                    bool levelNoRooms = false;
+                    // parameter setting needs to occure on new and existing ViewPlans, so fake an array we can check with
+                    bool viewExists = false;
 
-                // check if level has rooms, otherwise no reason to continue with it
-                if (levelsWithRoomsIds.Contains(curLevel.Id))
-                {
-                    #region Process Level with Rooms
+                    // check levels first
+                    string planViewName = String.Format(Resources.ViewPlanNameNew, Resources.ViewNamePrefix, curLevel.Name);
 
-                    if (!viewExists)
+                    // All views with the generated name are updated, so duplicate names each get the
+                    // phase, filter and option checks.
+                    List<ViewPlan> viewsByName = tvfCollector.Where(element => element.Name == planViewName).Cast<ViewPlan>().ToList();
+                    if (viewsByName.Count > 0)
                     {
-                        // not found, so create
-                        ViewPlan vp = ViewPlan.Create(revitDocument, planViewTypeId, curLevel.Id);
-                        vp.Name = planViewName;
-                        // need this turned off for Schdule to ensure the params send down, otherwise the view will
-                        // override the values from the View3D view
-                        vp.ViewTemplateId = ElementId.InvalidElementId;
-
-                        // The phase filter is set before the phase, matching the analysis 3D view.
-                        SetPhaseFilterForView(vp, viewSpd);
-                        SetPhaseForView(vp, viewSpd);
-                        
-                        
-                        // we don't actually care if they have the same options and it confused a user
-                        var eh = SetDesignOptionsForView(vp, viewSpd);
-                        if (!eh.GoodEnough)
-                        {
-                            RDALogger.LogMessage(RDALogger.MainLog,
-                                String.Format("* View [{0}] has possible mismatched Design Options", vp.Name), 1);
-                        }
-
-                        viewsCreated++;
+                        viewExists = true;
                     }
-                    else
+
+                    // check if level has rooms, otherwise no reason to continue with it
+                    if (levelsWithRoomsIds.Contains(curLevel.Id))
                     {
-                        // found multiple with same name, so update the rooms for each
-                        foreach (ViewPlan vp in viewsByName)
+                        #region Process Level with Rooms
+
+                        if (!viewExists)
                         {
+                            // not found, so create
+                            ViewPlan vp = ViewPlan.Create(revitDocument, planViewTypeId, curLevel.Id);
+                            vp.Name = planViewName;
+                            // need this turned off for Schdule to ensure the params send down, otherwise the view will
+                            // override the values from the View3D view
+                            vp.ViewTemplateId = ElementId.InvalidElementId;
+
+                            // The phase filter is set before the phase, matching the analysis 3D view.
                             SetPhaseFilterForView(vp, viewSpd);
                             SetPhaseForView(vp, viewSpd);
-
+                            
+                            
                             // we don't actually care if they have the same options and it confused a user
                             var eh = SetDesignOptionsForView(vp, viewSpd);
                             if (!eh.GoodEnough)
@@ -1427,16 +1410,41 @@ namespace ThresholdResults
                                 RDALogger.LogMessage(RDALogger.MainLog,
                                     String.Format("* View [{0}] has possible mismatched Design Options", vp.Name), 1);
                             }
-                            viewsExisting++;
+
+                            viewsCreated++;
                         }
+                        else
+                        {
+                            // found multiple with same name, so update the rooms for each
+                            foreach (ViewPlan vp in viewsByName)
+                            {
+                                SetPhaseFilterForView(vp, viewSpd);
+                                SetPhaseForView(vp, viewSpd);
+
+                                // we don't actually care if they have the same options and it confused a user
+                                var eh = SetDesignOptionsForView(vp, viewSpd);
+                                if (!eh.GoodEnough)
+                                {
+                                    RDALogger.LogMessage(RDALogger.MainLog,
+                                        String.Format("* View [{0}] has possible mismatched Design Options", vp.Name), 1);
+                                }
+                                viewsExisting++;
+                            }
+                        }
+                        #endregion Process Level with Rooms
                     }
-                    #endregion Process Level with Rooms
+                    else
+                    {
+                        // can't create the view since no rooms exist on the level
+                        levelNoRooms = true;
+                    }
                 }
-                else
-                {
-                    // can't create the view since no rooms exist on the level
-                    levelNoRooms = true;
-                }
+            }
+            catch
+            {
+                // A failure on any level rolls the transaction back before it is passed on.
+                trans.RollBack();
+                throw;
             }
             // The transaction is committed only if some view was created or updated. Otherwise it
             // is rolled back so that no empty change is recorded.
@@ -1493,9 +1501,9 @@ namespace ThresholdResults
                                 oldNames.Add(String.Format(Resources.ViewPlanNameNew1, curLevel.Name));
                                 #endregion Old Names
 
-                                // The new-name list is built once per level, before renaming. A
-                                // view renamed in this loop is therefore not seen as "new" for the
-                                // next old name.
+                                // The new-name list is built once per level, before renaming; a
+                                // view renamed in this loop is added to it, so further old views
+                                // are deleted rather than given the same name.
                                 var vpsNew = tvfCollector.Where(element => element.Name == newPlanViewName).Cast<ViewPlan>().ToList();
                                 foreach(var oldViewName in oldNames)
                                 {
@@ -1513,6 +1521,7 @@ namespace ThresholdResults
                                             else
                                             {
                                                 vp.Name = newPlanViewName;
+                                                vpsNew.Add(vp);
                                             }
                                         }
                                     }

@@ -91,6 +91,9 @@ namespace Autodesk.Revit.DB
       m_hiddenIn = Numbers((string)x.Attribute("Hidden")).Select(d => (int)d).ToList();
       CreatedPhaseId = new ElementId((int?)x.Attribute("CreatedPhase") ?? -1);
       DemolishedPhaseId = new ElementId((int?)x.Attribute("DemolishedPhase") ?? -1);
+      // an option set is an element of its own (not a DesignOption) holding these two
+      if (x.Attribute("Title") != null) BuiltIn(BuiltInParameter.OPTION_SET_TITLE, StorageType.String, (string)x.Attribute("Title"));
+      if (x.Attribute("PrimaryOption") != null) BuiltIn(BuiltInParameter.OPTION_SET_PRIMARY, StorageType.ElementId, new ElementId((int)x.Attribute("PrimaryOption")));
       foreach (XElement e in x.Elements("Entity"))
       {
         Entity entity = (Entity)Entity.Decode(e);
@@ -105,6 +108,8 @@ namespace Autodesk.Revit.DB
       if (m_hiddenIn.Count > 0) x.SetAttributeValue("Hidden", string.Join(",", m_hiddenIn));
       if (CreatedPhaseId.IntegerValue >= 0) x.SetAttributeValue("CreatedPhase", CreatedPhaseId.IntegerValue);
       if (DemolishedPhaseId.IntegerValue >= 0) x.SetAttributeValue("DemolishedPhase", DemolishedPhaseId.IntegerValue);
+      if (m_builtIn.TryGetValue(BuiltInParameter.OPTION_SET_TITLE, out Parameter title)) x.SetAttributeValue("Title", title.AsString());
+      if (m_builtIn.TryGetValue(BuiltInParameter.OPTION_SET_PRIMARY, out Parameter primary)) x.SetAttributeValue("PrimaryOption", primary.AsElementId().IntegerValue);
       foreach (Entity e in m_entities.Values) x.Add(Entity.Encode("Entity", e));
     }
 
