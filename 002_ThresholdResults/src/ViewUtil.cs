@@ -1350,8 +1350,8 @@ namespace ThresholdResults
 
             #region Find existing or Create Plan Views
 
-            Transaction trans = null;
-            trans = new Transaction(revitDocument, Resources.CreatePlanViewsRDA);
+            // Disposed at the end, which rolls it back if a level fails before it is committed.
+            using Transaction trans = new Transaction(revitDocument, Resources.CreatePlanViewsRDA);
             trans.Start();
             int viewsCreated = 0;
 
@@ -1363,46 +1363,62 @@ namespace ThresholdResults
             RDALogger.LogMessage(RDALogger.MainLog,
                 MethodBase.GetCurrentMethod().Name + "for " + levelColl.Count + " Levels", 0);
 
-            try
+            // for each level, find or create a plan - make sure the plan is found/created for third party analysis
+            foreach (Level curLevel in levelColl)
             {
-                // for each level, find or create a plan - make sure the plan is found/created for third party analysis
-                foreach (Level curLevel in levelColl)
+                // do not need to check levels to see if they have Rooms, Results code does
+                bool levelNoRooms = false;
+                // parameter setting needs to occure on new and existing ViewPlans, so fake an array we can check with
+                bool viewExists = false;
+
+                // check levels first
+                string planViewName = String.Format(Resources.ViewPlanNameNew, Resources.ViewNamePrefix, curLevel.Name);
+
+                // All views with the generated name are updated, so duplicate names each get the
+                // phase, filter and option checks.
+                List<ViewPlan> viewsByName = tvfCollector.Where(element => element.Name == planViewName).Cast<ViewPlan>().ToList();
+                if (viewsByName.Count > 0)
                 {
-                    // do not need to check levels to see if they have Rooms, Results code does
-                    bool levelNoRooms = false;
-                    // parameter setting needs to occure on new and existing ViewPlans, so fake an array we can check with
-                    bool viewExists = false;
+                    viewExists = true;
+                }
 
-                    // check levels first
-                    string planViewName = String.Format(Resources.ViewPlanNameNew, Resources.ViewNamePrefix, curLevel.Name);
+                // check if level has rooms, otherwise no reason to continue with it
+                if (levelsWithRoomsIds.Contains(curLevel.Id))
+                {
+                    #region Process Level with Rooms
 
-                    // All views with the generated name are updated, so duplicate names each get the
-                    // phase, filter and option checks.
-                    List<ViewPlan> viewsByName = tvfCollector.Where(element => element.Name == planViewName).Cast<ViewPlan>().ToList();
-                    if (viewsByName.Count > 0)
+                    if (!viewExists)
                     {
-                        viewExists = true;
-                    }
+                        // not found, so create
+                        ViewPlan vp = ViewPlan.Create(revitDocument, planViewTypeId, curLevel.Id);
+                        vp.Name = planViewName;
+                        // need this turned off for Schdule to ensure the params send down, otherwise the view will
+                        // override the values from the View3D view
+                        vp.ViewTemplateId = ElementId.InvalidElementId;
 
-                    // check if level has rooms, otherwise no reason to continue with it
-                    if (levelsWithRoomsIds.Contains(curLevel.Id))
-                    {
-                        #region Process Level with Rooms
-
-                        if (!viewExists)
+                        // The phase filter is set before the phase, matching the analysis 3D view.
+                        SetPhaseFilterForView(vp, viewSpd);
+                        SetPhaseForView(vp, viewSpd);
+                        
+                        
+                        // we don't actually care if they have the same options and it confused a user
+                        var eh = SetDesignOptionsForView(vp, viewSpd);
+                        if (!eh.GoodEnough)
                         {
-                            // not found, so create
-                            ViewPlan vp = ViewPlan.Create(revitDocument, planViewTypeId, curLevel.Id);
-                            vp.Name = planViewName;
-                            // need this turned off for Schdule to ensure the params send down, otherwise the view will
-                            // override the values from the View3D view
-                            vp.ViewTemplateId = ElementId.InvalidElementId;
+                            RDALogger.LogMessage(RDALogger.MainLog,
+                                String.Format("* View [{0}] has possible mismatched Design Options", vp.Name), 1);
+                        }
 
-                            // The phase filter is set before the phase, matching the analysis 3D view.
+                        viewsCreated++;
+                    }
+                    else
+                    {
+                        // found multiple with same name, so update the rooms for each
+                        foreach (ViewPlan vp in viewsByName)
+                        {
                             SetPhaseFilterForView(vp, viewSpd);
                             SetPhaseForView(vp, viewSpd);
-                            
-                            
+
                             // we don't actually care if they have the same options and it confused a user
                             var eh = SetDesignOptionsForView(vp, viewSpd);
                             if (!eh.GoodEnough)
@@ -1410,41 +1426,16 @@ namespace ThresholdResults
                                 RDALogger.LogMessage(RDALogger.MainLog,
                                     String.Format("* View [{0}] has possible mismatched Design Options", vp.Name), 1);
                             }
-
-                            viewsCreated++;
+                            viewsExisting++;
                         }
-                        else
-                        {
-                            // found multiple with same name, so update the rooms for each
-                            foreach (ViewPlan vp in viewsByName)
-                            {
-                                SetPhaseFilterForView(vp, viewSpd);
-                                SetPhaseForView(vp, viewSpd);
-
-                                // we don't actually care if they have the same options and it confused a user
-                                var eh = SetDesignOptionsForView(vp, viewSpd);
-                                if (!eh.GoodEnough)
-                                {
-                                    RDALogger.LogMessage(RDALogger.MainLog,
-                                        String.Format("* View [{0}] has possible mismatched Design Options", vp.Name), 1);
-                                }
-                                viewsExisting++;
-                            }
-                        }
-                        #endregion Process Level with Rooms
                     }
-                    else
-                    {
-                        // can't create the view since no rooms exist on the level
-                        levelNoRooms = true;
-                    }
+                    #endregion Process Level with Rooms
                 }
-            }
-            catch
-            {
-                // A failure on any level rolls the transaction back before it is passed on.
-                trans.RollBack();
-                throw;
+                else
+                {
+                    // can't create the view since no rooms exist on the level
+                    levelNoRooms = true;
+                }
             }
             // The transaction is committed only if some view was created or updated. Otherwise it
             // is rolled back so that no empty change is recorded.
