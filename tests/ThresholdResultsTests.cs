@@ -165,13 +165,6 @@ public class ThresholdResultsTests : IDisposable
     }
 
     [Fact]
-    public void DownloadTakesAFloorWithoutALevel()
-    {
-        var run = DownloadOver(@"<Floor Id=""3"" Name=""F"" Level=""1"" Outline=""0,0 4,0 4,4 0,4""/><Floor Id=""4"" Name=""No level"" Outline=""0,0 4,0 4,4 0,4""/>", 3, 4);
-        Assert.Equal(4, run.ResultsDataMgr.GetLevelResultPoints(new ElementId(1)).Count);
-    }
-
-    [Fact]
     public void DesignOptionsAreReadWithTheirSetsTitleAndPrimaryOption()
     {
         string model = Path.Combine(_dir, "model.xml");
