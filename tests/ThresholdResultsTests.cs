@@ -54,19 +54,23 @@ public class ThresholdResultsTests : IDisposable
         Assert.False(((AggregateSDAResultPoint)points[2]).PassesBoth);
     }
 
-    /// <summary>Downloads a run's jobs, each the same 2 by 2 grid over one floor, 2 environments.</summary>
-    IList<ResultPointBase> Download(AnalysisType type, int jobs)
+    /// <summary>Downloads a run's jobs over the model's elements, each the same 2 by 2 grid over floor 3, 2 environments.</summary>
+    AnalysisRunInfoLive DownloadRun(AnalysisType type, int jobs, string elements)
     {
         string exr = Path.Combine(_dir, "job.exr"), model = Path.Combine(_dir, "model.xml");
         File.WriteAllText(exr, "plane,0,2,2\n0,0,position,1,1,3\n0,1,position,3,1,3\n1,0,position,1,3,3\n1,1,position,3,3,3\n0,0,result,500\n0,1,result,500\n1,0,result,500\n1,1,result,500\n"
             + "plane,1,2,2\n0,0,result,400\n1,0,result,400\n");
-        File.WriteAllText(model, "<Model><Level Id=\"1\" Name=\"L1\" Elevation=\"0\"/><Floor Id=\"3\" Name=\"F\" Level=\"1\" Outline=\"0,0 4,0 4,4 0,4\"/></Model>");
+        File.WriteAllText(model, "<Model><Level Id=\"1\" Name=\"L1\" Elevation=\"0\"/>" + elements + "</Model>");
         Document doc = Document.Open(new Autodesk.Revit.ApplicationServices.Application(), model, false);
-        var run = new AnalysisRunInfoLive("guid", 1) { AnalysisType = type, JobQuality = CCManager.AnalysisQuality.Normal,
+        var run = new AnalysisRunInfoLive("guid", 1) { AnalysisType = type, JobQuality = CCManager.AnalysisQuality.Normal, MinThreshold = 300, MaxThreshold = 3000,
             FloorJobsInfos = Enumerable.Range(0, jobs).Select(j => new FloorJobInfo("j" + j, new ElementId(3), 2, "", exr, false)).ToList() };
         new DaylightingResultsManager(doc, run, null).DownloadAndStorePointsResults(false);
-        return run.ResultsDataMgr.GetLevelResultPoints(new ElementId(1)).OrderBy(p => p.Location.X).ThenBy(p => p.Location.Y).ToList();
+        return run;
     }
+
+    IList<ResultPointBase> Download(AnalysisType type, int jobs) =>
+        DownloadRun(type, jobs, "<Floor Id=\"3\" Name=\"F\" Level=\"1\" Outline=\"0,0 4,0 4,4 0,4\"/>").ResultsDataMgr
+            .GetLevelResultPoints(new ElementId(1)).OrderBy(p => p.Location.X).ThenBy(p => p.Location.Y).ToList();
 
     [Fact]
     public void SdaDownloadSumsTheHoursOfAPointsJobs()
@@ -138,26 +142,13 @@ public class ThresholdResultsTests : IDisposable
         Assert.False(SharedParamUtil.GetAutomatedShades(room));
     }
 
-    /// <summary>Downloads one LEED v4 job per floor id over the model's elements: the 2 by 2 grid of Download at 500 lux.</summary>
-    AnalysisRunInfoLive DownloadOver(string elements, params int[] floors)
-    {
-        string exr = Path.Combine(_dir, "job.exr"), model = Path.Combine(_dir, "model.xml");
-        File.WriteAllText(exr, "plane,0,2,2\n0,0,position,1,1,3\n0,1,position,3,1,3\n1,0,position,1,3,3\n1,1,position,3,3,3\n0,0,result,500\n0,1,result,500\n1,0,result,500\n1,1,result,500\nplane,1,2,2\n0,0,result,500\n");
-        File.WriteAllText(model, "<Model><Level Id=\"1\" Name=\"L1\" Elevation=\"0\"/>" + elements + "</Model>");
-        Document doc = Document.Open(new Autodesk.Revit.ApplicationServices.Application(), model, false);
-        var run = new AnalysisRunInfoLive("guid", 1) { AnalysisType = AnalysisType.LEEDv40, JobQuality = CCManager.AnalysisQuality.Normal, MinThreshold = 300, MaxThreshold = 3000,
-            FloorJobsInfos = floors.Select(f => new FloorJobInfo("j" + f, new ElementId(f), 2, "", exr, false)).ToList() };
-        new DaylightingResultsManager(doc, run, null).DownloadAndStorePointsResults(false);
-        return run;
-    }
-
     [Fact]
     public void LevelAveragesCountOnlyRoomsWithResults()
     {
         string include = $@"<Parameter Name=""{ThresholdResults.Resources.DaylightingText}"" Type=""Integer"" Value=""1"" Guid=""6b0e4a64-8c52-4d1a-9d2e-3f7c1b5a9e10""/>"
             + @"<Parameter Name=""Automated Shades"" Type=""Integer"" Value=""0""/>";
-        var run = DownloadOver($@"<Floor Id=""3"" Name=""F"" Level=""1"" Outline=""0,0 8,0 8,4 0,4""/><Room Id=""7"" Name=""A"" Level=""1"" Boundary=""0,0 4,0 4,4 0,4"">{include}</Room>
-<Room Id=""8"" Name=""B"" Level=""1"" Boundary=""4,0 8,0 8,4 4,4"">{include}</Room>", 3);
+        var run = DownloadRun(AnalysisType.LEEDv40, 1, $@"<Floor Id=""3"" Name=""F"" Level=""1"" Outline=""0,0 8,0 8,4 0,4""/><Room Id=""7"" Name=""A"" Level=""1"" Boundary=""0,0 4,0 4,4 0,4"">{include}</Room>
+<Room Id=""8"" Name=""B"" Level=""1"" Boundary=""4,0 8,0 8,4 4,4"">{include}</Room>");
         run.ResultsDataMgr.InitResults(run, out _, null, false);
         run.ResultsDataMgr.CalcRoomResults(run);
         run.ResultsDataMgr.CalcWholeBuildingResults(run);
