@@ -49,8 +49,6 @@ namespace EnergyCostRange
 
                 if (Application.ThisApp == null)
                     new Application();
-                else
-                    _ = Application.ThisApp;
 
                 var uiApp = commandData.Application;
                 UIDocument uiDoc = uiApp.ActiveUIDocument;
