@@ -59,10 +59,10 @@ namespace EnergyCostRange
             var largeIcon = "heating_and_cooling.ico";
             // The icon is loaded from the Resources folder next to the assembly, so the .ico must
             // ship alongside the DLL.
-            var largeIconPath = new System.Windows.Media.Imaging.BitmapImage(new Uri($@"{directory}\Resources\{largeIcon}"));
+            var largeIconImage = new System.Windows.Media.Imaging.BitmapImage(new Uri($@"{directory}\Resources\{largeIcon}"));
 
-            showECRdata.Image = largeIconPath;
-            showECRdata.LargeImage = largeIconPath;
+            showECRdata.Image = largeIconImage;
+            showECRdata.LargeImage = largeIconImage;
 
             showECRdata.ToolTip = $"View the heating and cooling load information in the energy analytical model.";
             showECRdata.LongDescription = $"Heating and cooling loads are calculated using EnergyPlus simulation for winter and summer design conditions.";
@@ -171,7 +171,7 @@ namespace EnergyCostRange
             // would make the percentage divide by zero.
             while (runStatus.currentStep < runStatus.totalSteps && (runStatus.status != "Failed" && runStatus.status != "Finished"))
             {
-                double percentComplete = ((double)runStatus.currentStep / (double)runStatus.totalSteps) * 100;
+                double percentComplete = ((double)runStatus.currentStep / runStatus.totalSteps) * 100;
                 _log.LogInfo($"[{runId}] RunStatusPercent: " + percentComplete.ToString(CultureInfo.InvariantCulture) + " Detail:" + runStatus.status);
 
                 runStatus = _GetRunStatus(runId);
