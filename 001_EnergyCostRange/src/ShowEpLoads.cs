@@ -52,11 +52,11 @@ namespace EnergyCostRange
                     app = Application.ThisApp;
                 // The return value is a zip path on success, otherwise "inprocess" or "", neither
                 // of which exists as a file.
-                string gbXMLflnm = app.GetEpSimResults(uiApp);
+                string resultsZipFlnm = app.GetEpSimResults(uiApp);
 
                 Document revitDoc = uiApp.ActiveUIDocument.Document;
 
-                if (File.Exists(gbXMLflnm))
+                if (File.Exists(resultsZipFlnm))
                 {
                     string ecrFilepath = app.GetECRuserFilePath();            
                     string reportFlnm = $"{ecrFilepath}\\loadsreport.html";
@@ -67,7 +67,7 @@ namespace EnergyCostRange
                     File.Delete(reportFlnm);
                     File.Delete(gbXMLflnmRename);
 
-                    using (ZipArchive archive = ZipFile.OpenRead(gbXMLflnm))
+                    using (ZipArchive archive = ZipFile.OpenRead(resultsZipFlnm))
                     {
                         foreach (ZipArchiveEntry entry in archive.Entries)
                         {
@@ -98,7 +98,7 @@ namespace EnergyCostRange
                 else
                 {
                     // if Pending or Started to Process
-                    if (gbXMLflnm == "inprocess")
+                    if (resultsZipFlnm == "inprocess")
                     {
                         ErrorDialog errorDialog = new ErrorDialog("No loads results available. ",
                         $"The Insight is being generated. Please try again later.");
