@@ -774,7 +774,7 @@ namespace ThresholdResults
                                 AggregateResultPoint aPt = pt as AggregateResultPoint;
                                 // Solar access stores two values per point: the point's hours,
                                 // then the room value (-1 when none).
-                                res.Add((double)(aPt.HoursAboveThreshold));
+                                res.Add(aPt.HoursAboveThreshold);
                                 res.Add(altValueForRoom);
                             }
                             else if (pt is DaylightingResultPoint)

@@ -87,13 +87,13 @@ namespace ThresholdResults
         {
             // Double division means zero simulated hours gives NaN or Infinity here, not an
             // exception.
-            get { return (double)hoursAboveSDAThreshold / (double)hoursSimulated * 100; }
+            get { return (double)hoursAboveSDAThreshold / hoursSimulated * 100; }
         }
 
         [DisplayAVF(Display3d = true)]
         public double FailingASEpct
         {
-            get { return (double)hoursAboveASEThreshold / (double)hoursSimulated * 100; }
+            get { return (double)hoursAboveASEThreshold / hoursSimulated * 100; }
         }
         
         [DisplayAVF(DisplayPlanA = true)]
@@ -109,7 +109,7 @@ namespace ThresholdResults
             // The hour limit becomes a percentage of the full year so it can be compared with
             // FailingASEpct. With the defaults, 250 / 3650 * 100 ≈ 6.85%. The comparison is
             // strict, so a point exactly at the limit fails.
-            get { return (FailingASEpct < (100 * ((double)AseNumHrsThresh / (double)FullAnnualHours))); }
+            get { return (FailingASEpct < (100 * ((double)AseNumHrsThresh / FullAnnualHours))); }
         }
 
         public int FailsASEhours

@@ -83,11 +83,11 @@ public class AggregateResultPoint : ResultPointBase
     /// </summary>
     public double GetPercentBelowThreshold()
     {
-        return (double)hoursBelowThreshold / (double)GetTotalHours();
+        return (double)hoursBelowThreshold / GetTotalHours();
     }
     public double GetPercentAboveThreshold()
     {
-        return (double)hoursAboveThreshold / (double)GetTotalHours();
+        return (double)hoursAboveThreshold / GetTotalHours();
     }
 
     public static int GetNumberOfPassingHours(BitArray bits)

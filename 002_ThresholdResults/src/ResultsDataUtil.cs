@@ -1424,7 +1424,7 @@ namespace ThresholdResults {
 
                                 // Store the number of hours of direct light for the room
                                 Dictionary<string, double> resultMap = new Dictionary<string, double>();
-                                resultMap[LAUtility.Resources.RoomHoursValAboveSolarAccess] = (double)numHoursDirectLight;
+                                resultMap[LAUtility.Resources.RoomHoursValAboveSolarAccess] = numHoursDirectLight;
 
                                 runJobsInfo.RoomResults[room.Id.IntegerValue] = resultMap;
                             }
@@ -1465,9 +1465,9 @@ namespace ThresholdResults {
                             int percentBothPassing = -1;
                             if(ResultCalcs.GetSDARoomThresholdResults(GetRoomResultPoints(room.Id), out percentSdaPassing, out percentAsePassing, out percentBothPassing, settings)) {
                                 Dictionary<string, double> resultMap = new Dictionary<string, double>();
-                                resultMap[LAUtility.Resources.RoomPercentValBothPass] = (double)percentBothPassing;
-                                resultMap[LAUtility.Resources.RoomPercentValSDAPass] = (double)percentSdaPassing;
-                                resultMap[LAUtility.Resources.RoomPercentValASEFail] = (double)percentAsePassing;
+                                resultMap[LAUtility.Resources.RoomPercentValBothPass] = percentBothPassing;
+                                resultMap[LAUtility.Resources.RoomPercentValSDAPass] = percentSdaPassing;
+                                resultMap[LAUtility.Resources.RoomPercentValASEFail] = percentAsePassing;
 
                                 runJobsInfo.RoomResults[room.Id.IntegerValue] = resultMap;
                             }
@@ -1904,8 +1904,8 @@ namespace ThresholdResults {
             }
 
             if(numPlacedRooms > 0) {
-                runJobsInfo.WholeBuildingResults[AnalysisInfo.SolarAccessPercentPassing] = (double)solarAccessYesCount / (double)numPlacedRooms * 100.0;
-                runJobsInfo.WholeBuildingResults[AnalysisInfo.SolarAccessPercentAtZero] = (double)atZero / (double)numPlacedRooms * 100.0;
+                runJobsInfo.WholeBuildingResults[AnalysisInfo.SolarAccessPercentPassing] = (double)solarAccessYesCount / numPlacedRooms * 100.0;
+                runJobsInfo.WholeBuildingResults[AnalysisInfo.SolarAccessPercentAtZero] = (double)atZero / numPlacedRooms * 100.0;
             }
         }
 
