@@ -1461,13 +1461,13 @@ namespace ThresholdResults {
                                 continue;
                             }
                             int percentSdaPassing = -1;
-                            int percentAsePassing = -1;
+                            int percentAseFailing = -1;
                             int percentBothPassing = -1;
-                            if(ResultCalcs.GetSDARoomThresholdResults(GetRoomResultPoints(room.Id), out percentSdaPassing, out percentAsePassing, out percentBothPassing, settings)) {
+                            if(ResultCalcs.GetSDARoomThresholdResults(GetRoomResultPoints(room.Id), out percentSdaPassing, out percentAseFailing, out percentBothPassing, settings)) {
                                 Dictionary<string, double> resultMap = new Dictionary<string, double>();
                                 resultMap[LAUtility.Resources.RoomPercentValBothPass] = percentBothPassing;
                                 resultMap[LAUtility.Resources.RoomPercentValSDAPass] = percentSdaPassing;
-                                resultMap[LAUtility.Resources.RoomPercentValASEFail] = percentAsePassing;
+                                resultMap[LAUtility.Resources.RoomPercentValASEFail] = percentAseFailing;
 
                                 runJobsInfo.RoomResults[room.Id.IntegerValue] = resultMap;
                             }
@@ -1817,13 +1817,13 @@ namespace ThresholdResults {
             int countAsePass = 0;
             int countRooms = 0;
             double totalArea = 0;
-            double areaTotal1 = 0;
-            double areaTotal2 = 0;
+            double areaPassingSda = 0;
+            double areaFailingAse = 0;
             double area2PtTotal = 0;
             double area3PtTotal = 0;
-            double areaAseFail = 0;
+            double areaPassingBoth = 0;
             double areaFailingAseAndPassingSda = 0;
-            double areaPassingSda = 0;
+            double areaRoomsFailingAse = 0;
 
             ICollection<RoomsWithElevation> roomsInDaylight = GetRoomsIncludedInDaylighting(this._viewSpd);
 
@@ -1836,12 +1836,12 @@ namespace ThresholdResults {
                     ++countRooms;
 
                     double percentSdaPassing = TryGetDictDouble(resultMap, LAUtility.Resources.RoomPercentValSDAPass);
-                    double percentAsePassing = TryGetDictDouble(resultMap, LAUtility.Resources.RoomPercentValASEFail);
+                    double percentAseFailing = TryGetDictDouble(resultMap, LAUtility.Resources.RoomPercentValASEFail);
 
                     // Room percentages are turned into covered area. For example, 80% sDA in a
-                    // room of 500 adds 400 to areaTotal1.
-                    areaTotal1 += (percentSdaPassing / 100.0) * room.Area;
-                    areaTotal2 += (percentAsePassing / 100.0) * room.Area;
+                    // room of 500 adds 400 to areaPassingSda.
+                    areaPassingSda += (percentSdaPassing / 100.0) * room.Area;
+                    areaFailingAse += (percentAseFailing / 100.0) * room.Area;
 
                     // The 3-point test is nested inside the 2-point test, so a room counted for 3
                     // points is always counted for 2 as well.
@@ -1852,12 +1852,12 @@ namespace ThresholdResults {
                         }
                     }
 
-                    if(percentAsePassing <= areaPercentFailingAse) {
-                        areaAseFail += (percentSdaPassing / 100.0) * room.Area;
+                    if(percentAseFailing <= areaPercentFailingAse) {
+                        areaPassingBoth += (percentSdaPassing / 100.0) * room.Area;
                         ++countAsePass;
                     } else {
                         areaFailingAseAndPassingSda += (percentSdaPassing / 100.0) * room.Area;
-                        areaPassingSda += room.Area;
+                        areaRoomsFailingAse += room.Area;
                         ++countAseFail;
                     }
                 }
@@ -1866,10 +1866,10 @@ namespace ThresholdResults {
             if(totalArea > 0) {
                 runJobsInfo.WholeBuildingResults[AnalysisInfo.DAPercentAreaRoomsSDA2] = (area2PtTotal / totalArea) * 100.0;
                 runJobsInfo.WholeBuildingResults[AnalysisInfo.DAPercentAreaRoomsSDA3] = (area3PtTotal / totalArea) * 100.0;
-                runJobsInfo.WholeBuildingResults[AnalysisInfo.DAPercentAreaRoomsFailingASE] = (areaPassingSda / totalArea) * 100.0;
-                runJobsInfo.WholeBuildingResults[AnalysisInfo.DAPercentBuildingAreaPassingBoth] = (areaAseFail / totalArea) * 100.0;
-                runJobsInfo.WholeBuildingResults[AnalysisInfo.DAPercentBuildingAreaPassingSDA] = (areaTotal1 / totalArea) * 100.0;
-                runJobsInfo.WholeBuildingResults[AnalysisInfo.DAPercentBuildingAreaFailingASE] = (areaTotal2 / totalArea) * 100.0;
+                runJobsInfo.WholeBuildingResults[AnalysisInfo.DAPercentAreaRoomsFailingASE] = (areaRoomsFailingAse / totalArea) * 100.0;
+                runJobsInfo.WholeBuildingResults[AnalysisInfo.DAPercentBuildingAreaPassingBoth] = (areaPassingBoth / totalArea) * 100.0;
+                runJobsInfo.WholeBuildingResults[AnalysisInfo.DAPercentBuildingAreaPassingSDA] = (areaPassingSda / totalArea) * 100.0;
+                runJobsInfo.WholeBuildingResults[AnalysisInfo.DAPercentBuildingAreaFailingASE] = (areaFailingAse / totalArea) * 100.0;
                 runJobsInfo.WholeBuildingResults[AnalysisInfo.DAPercentBldgAreaFailingAsePassingSda] = (areaFailingAseAndPassingSda / totalArea) * 100.0;
             } else {
                 RDALogger.LogMessage(RDALogger.MainLog, "No Room area Included in " + System.Reflection.MethodBase.GetCurrentMethod().Name);
