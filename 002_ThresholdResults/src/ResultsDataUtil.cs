@@ -1219,8 +1219,7 @@ namespace ThresholdResults {
                     } // end results loop
 
                     swOnLevel.Stop();
-                    string s1 = (swOnLevel.ElapsedMilliseconds / 1000.0).ToString("F2");
-                    RDALogger.LogMessage(RDALogger.MainLog, "- " + s1 + "s for Level", 2);
+                    RDALogger.LogMessage(RDALogger.MainLog, "- " + (swOnLevel.ElapsedMilliseconds / 1000.0).ToString("F2") + "s for Level", 2);
                     swOnLevel.Reset();
                 } else {
                     RDALogger.LogMessage(RDALogger.MainLog, "No results for Level [" + level.Name + "]", 2);
@@ -1236,8 +1235,7 @@ namespace ThresholdResults {
             }
 
             swTotal.Stop();
-            string s = (swTotal.ElapsedMilliseconds / 1000.0).ToString("F2");
-            RDALogger.LogMessage(RDALogger.MainLog, "- " + s + "s for all Levels", 1);
+            RDALogger.LogMessage(RDALogger.MainLog, "- " + (swTotal.ElapsedMilliseconds / 1000.0).ToString("F2") + "s for all Levels", 1);
 
 
             swTotal.Reset();
@@ -1264,8 +1262,7 @@ namespace ThresholdResults {
                 ExportUtil.WriteListsToCsv(filename, datestring, runJobsInfo.AnalysisType == AnalysisType.Custom  || runJobsInfo.AnalysisType == AnalysisType.DaylightFactor, totalCsvLines, csvRoomLines, csvFloorLines);
 
                 swTotal.Stop();
-                string s5 = (swTotal.ElapsedMilliseconds / 1000.0).ToString("F2");
-                RDALogger.LogMessage(RDALogger.MainLog, "- " + s5 + "s to write export csv data", 1);
+                RDALogger.LogMessage(RDALogger.MainLog, "- " + (swTotal.ElapsedMilliseconds / 1000.0).ToString("F2") + "s to write export csv data", 1);
                 swTotal.Reset();
             }
 
@@ -1309,8 +1306,7 @@ namespace ThresholdResults {
             }
 
             sw.Stop();
-            string s = (sw.ElapsedMilliseconds / 1000.0).ToString("F2");
-            RDALogger.LogMessage(RDALogger.MainLog, "- " + s + "s for CalcRoomResults()", 1);
+            RDALogger.LogMessage(RDALogger.MainLog, "- " + (sw.ElapsedMilliseconds / 1000.0).ToString("F2") + "s for CalcRoomResults()", 1);
             sw.Reset();
 
             return bResult;
@@ -1351,8 +1347,7 @@ namespace ThresholdResults {
             }
 
             sw.Stop();
-            string s = (sw.ElapsedMilliseconds / 1000.0).ToString("F2");
-            RDALogger.LogMessage(RDALogger.MainLog, "- " + s + "s for CalcWholeBuildingResults()", 1);
+            RDALogger.LogMessage(RDALogger.MainLog, "- " + (sw.ElapsedMilliseconds / 1000.0).ToString("F2") + "s for CalcWholeBuildingResults()", 1);
             sw.Reset();
         }
 
