@@ -879,15 +879,13 @@ namespace ThresholdResults
         private static List<string> GetCustomMeasureNames(Document revitDocument, AnalysisRunInfoLive runInfo)
         {
             List<string> holder = new List<string>();
-            int counter = 0;
-            int counter2 = 1;
             List<InsightRaaS.Environment> environments = runInfo.Environments;
             bool formatHours = !runInfo.UserDefinedTimes && (runInfo.AnalysisType == AnalysisType.LEED2009 || runInfo.AnalysisType == AnalysisType.LEEDv40);
             if (environments.Count == 2)
             {
                 string skyType = environments[0].SkyModel.Type;
-                string time1 = environments[counter].Time;
-                string time2 = environments[counter2].Time;
+                string time1 = environments[0].Time;
+                string time2 = environments[1].Time;
                 time1 = ResultsDataUtil.GetDateTimeStringFormatted(time1, formatHours, skyType, true);
                 time2 = ResultsDataUtil.GetDateTimeStringFormatted(time2, formatHours, skyType, true);
                 holder.Add(time1);
@@ -903,19 +901,16 @@ namespace ThresholdResults
         private static List<string> GetLEEDMeasureNames(Document revitDocument, AnalysisRunInfoLive runInfo)
         {
             List<string> holder = new List<string>();
-            int counter = 0;
-            int counter2 = 1;
             List<InsightRaaS.Environment> environments = runInfo.Environments;
             bool formatHours = !runInfo.UserDefinedTimes && (runInfo.AnalysisType == AnalysisType.LEED2009 || runInfo.AnalysisType == AnalysisType.LEEDv40);
             if (environments.Count == 2)
             {
                 string skyType = environments[0].SkyModel.Type;
-                string time1 = ResultsDataUtil.GetDateTimeStringFormatted(environments[counter].Time, formatHours, skyType, true);
-                string time2 = ResultsDataUtil.GetDateTimeStringFormatted(environments[counter2].Time, formatHours, skyType, true);
-                string time3 = Properties.Resources.LEEDAnalysisConfigBoth;
+                string time1 = ResultsDataUtil.GetDateTimeStringFormatted(environments[0].Time, formatHours, skyType, true);
+                string time2 = ResultsDataUtil.GetDateTimeStringFormatted(environments[1].Time, formatHours, skyType, true);
                 holder.Add(time1);
                 holder.Add(time2);
-                holder.Add(time3);
+                holder.Add(Properties.Resources.LEEDAnalysisConfigBoth);
             }
             return holder;
         }
@@ -930,8 +925,7 @@ namespace ThresholdResults
             List<InsightRaaS.Environment> environments = runInfo.Environments;
             if (environments.Count == 2)
             {
-                string time1 = Properties.Resources.DaylightFactor;
-                holder.Add(time1);
+                holder.Add(Properties.Resources.DaylightFactor);
             }
             return holder;
         }
