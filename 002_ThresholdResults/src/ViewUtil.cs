@@ -1203,7 +1203,7 @@ namespace ThresholdResults
         /// </summary>
         public static Face GetGeometryFace(GeometryElement ge, out double z, bool top = true)
         {
-            Face topFace = null;
+            Face lowestFace = null;
             z = 10000.0;
             foreach (GeometryObject geomObj in ge)
             {
@@ -1224,7 +1224,7 @@ namespace ThresholdResults
                                 if (pf.Origin.Z < z)
                                 {
                                     z = pf.Origin.Z;
-                                    topFace = pf;
+                                    lowestFace = pf;
                                 }
                             }
                         }
@@ -1232,7 +1232,7 @@ namespace ThresholdResults
                 }
             }
 
-            return topFace;
+            return lowestFace;
         }
 
         /// <summary>
@@ -1245,7 +1245,7 @@ namespace ThresholdResults
         {
             // The lowest horizontal face wins, so a room spanning two levels is measured from its
             // floor and not from its upper surface.
-            Face topFace = null;
+            Face bottomFace = null;
             // Faces at or above 10000.0 are never chosen. With no horizontal planar face, the
             // method returns null.
             double z = 10000.0;
@@ -1264,7 +1264,7 @@ namespace ThresholdResults
                                 if (pf.Origin.Z < z)
                                 {
                                     z = pf.Origin.Z;
-                                    topFace = pf;
+                                    bottomFace = pf;
                                 }
                             }
                         }
@@ -1272,7 +1272,7 @@ namespace ThresholdResults
                 }
             }
 
-            return topFace;
+            return bottomFace;
         }
 
         /// <summary>
