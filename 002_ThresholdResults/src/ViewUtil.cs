@@ -1520,19 +1520,19 @@ namespace ThresholdResults
                             }
 
                             // there is only one 3D view to check in the Document
-                            var vpsNew3D = new FilteredElementCollector(doc).OfClass(typeof(View3D)).ToElements();
+                            var views3D = new FilteredElementCollector(doc).OfClass(typeof(View3D)).ToElements();
                             var new3DViewName = Resources.LARViewName;
                             var old3DViewName = Resources.LARViewName0;
                             // The same rule applies to the 3D view: delete the old one if a new
                             // one exists, otherwise rename it.
-                            var threeRtn = vpsNew3D.Where(element => element.Name == new3DViewName)
+                            var new3DViews = views3D.Where(element => element.Name == new3DViewName)
                                 .Cast<View3D>().ToList();
 
                             foreach (View3D vp in
-                                vpsNew3D.Where(element => element.Name == old3DViewName).Cast<View3D>().ToList())
+                                views3D.Where(element => element.Name == old3DViewName).Cast<View3D>().ToList())
                             {
                                 // a new 3D view exists so delete the old one, otherwise rename it
-                                if (threeRtn.Any())
+                                if (new3DViews.Any())
                                 {
                                     vp.Document.Delete(vp.Id);
                                 }
