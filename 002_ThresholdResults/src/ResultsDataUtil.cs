@@ -1219,8 +1219,7 @@ namespace ThresholdResults {
                     } // end results loop
 
                     swOnLevel.Stop();
-                    string s1 = (swOnLevel.ElapsedMilliseconds / 1000.0).ToString("F2");
-                    RDALogger.LogMessage(RDALogger.MainLog, "- " + s1 + "s for Level", 2);
+                    RDALogger.LogMessage(RDALogger.MainLog, "- " + (swOnLevel.ElapsedMilliseconds / 1000.0).ToString("F2") + "s for Level", 2);
                     swOnLevel.Reset();
                 } else {
                     RDALogger.LogMessage(RDALogger.MainLog, "No results for Level [" + level.Name + "]", 2);
@@ -1236,8 +1235,7 @@ namespace ThresholdResults {
             }
 
             swTotal.Stop();
-            string s = (swTotal.ElapsedMilliseconds / 1000.0).ToString("F2");
-            RDALogger.LogMessage(RDALogger.MainLog, "- " + s + "s for all Levels", 1);
+            RDALogger.LogMessage(RDALogger.MainLog, "- " + (swTotal.ElapsedMilliseconds / 1000.0).ToString("F2") + "s for all Levels", 1);
 
 
             swTotal.Reset();
@@ -1264,8 +1262,7 @@ namespace ThresholdResults {
                 ExportUtil.WriteListsToCsv(filename, datestring, runJobsInfo.AnalysisType == AnalysisType.Custom  || runJobsInfo.AnalysisType == AnalysisType.DaylightFactor, totalCsvLines, csvRoomLines, csvFloorLines);
 
                 swTotal.Stop();
-                string s5 = (swTotal.ElapsedMilliseconds / 1000.0).ToString("F2");
-                RDALogger.LogMessage(RDALogger.MainLog, "- " + s5 + "s to write export csv data", 1);
+                RDALogger.LogMessage(RDALogger.MainLog, "- " + (swTotal.ElapsedMilliseconds / 1000.0).ToString("F2") + "s to write export csv data", 1);
                 swTotal.Reset();
             }
 
@@ -1309,8 +1306,7 @@ namespace ThresholdResults {
             }
 
             sw.Stop();
-            string s = (sw.ElapsedMilliseconds / 1000.0).ToString("F2");
-            RDALogger.LogMessage(RDALogger.MainLog, "- " + s + "s for CalcRoomResults()", 1);
+            RDALogger.LogMessage(RDALogger.MainLog, "- " + (sw.ElapsedMilliseconds / 1000.0).ToString("F2") + "s for CalcRoomResults()", 1);
             sw.Reset();
 
             return bResult;
@@ -1351,8 +1347,7 @@ namespace ThresholdResults {
             }
 
             sw.Stop();
-            string s = (sw.ElapsedMilliseconds / 1000.0).ToString("F2");
-            RDALogger.LogMessage(RDALogger.MainLog, "- " + s + "s for CalcWholeBuildingResults()", 1);
+            RDALogger.LogMessage(RDALogger.MainLog, "- " + (sw.ElapsedMilliseconds / 1000.0).ToString("F2") + "s for CalcWholeBuildingResults()", 1);
             sw.Reset();
         }
 
@@ -1424,7 +1419,7 @@ namespace ThresholdResults {
 
                                 // Store the number of hours of direct light for the room
                                 Dictionary<string, double> resultMap = new Dictionary<string, double>();
-                                resultMap[LAUtility.Resources.RoomHoursValAboveSolarAccess] = (double)numHoursDirectLight;
+                                resultMap[LAUtility.Resources.RoomHoursValAboveSolarAccess] = numHoursDirectLight;
 
                                 runJobsInfo.RoomResults[room.Id.IntegerValue] = resultMap;
                             }
@@ -1461,13 +1456,13 @@ namespace ThresholdResults {
                                 continue;
                             }
                             int percentSdaPassing = -1;
-                            int percentAsePassing = -1;
+                            int percentAseFailing = -1;
                             int percentBothPassing = -1;
-                            if(ResultCalcs.GetSDARoomThresholdResults(GetRoomResultPoints(room.Id), out percentSdaPassing, out percentAsePassing, out percentBothPassing, settings)) {
+                            if(ResultCalcs.GetSDARoomThresholdResults(GetRoomResultPoints(room.Id), out percentSdaPassing, out percentAseFailing, out percentBothPassing, settings)) {
                                 Dictionary<string, double> resultMap = new Dictionary<string, double>();
-                                resultMap[LAUtility.Resources.RoomPercentValBothPass] = (double)percentBothPassing;
-                                resultMap[LAUtility.Resources.RoomPercentValSDAPass] = (double)percentSdaPassing;
-                                resultMap[LAUtility.Resources.RoomPercentValASEFail] = (double)percentAsePassing;
+                                resultMap[LAUtility.Resources.RoomPercentValBothPass] = percentBothPassing;
+                                resultMap[LAUtility.Resources.RoomPercentValSDAPass] = percentSdaPassing;
+                                resultMap[LAUtility.Resources.RoomPercentValASEFail] = percentAseFailing;
 
                                 runJobsInfo.RoomResults[room.Id.IntegerValue] = resultMap;
                             }
@@ -1817,13 +1812,13 @@ namespace ThresholdResults {
             int countAsePass = 0;
             int countRooms = 0;
             double totalArea = 0;
-            double areaTotal1 = 0;
-            double areaTotal2 = 0;
+            double areaPassingSda = 0;
+            double areaFailingAse = 0;
             double area2PtTotal = 0;
             double area3PtTotal = 0;
-            double areaAseFail = 0;
+            double areaPassingBoth = 0;
             double areaFailingAseAndPassingSda = 0;
-            double areaPassingSda = 0;
+            double areaRoomsFailingAse = 0;
 
             ICollection<RoomsWithElevation> roomsInDaylight = GetRoomsIncludedInDaylighting(this._viewSpd);
 
@@ -1836,12 +1831,12 @@ namespace ThresholdResults {
                     ++countRooms;
 
                     double percentSdaPassing = TryGetDictDouble(resultMap, LAUtility.Resources.RoomPercentValSDAPass);
-                    double percentAsePassing = TryGetDictDouble(resultMap, LAUtility.Resources.RoomPercentValASEFail);
+                    double percentAseFailing = TryGetDictDouble(resultMap, LAUtility.Resources.RoomPercentValASEFail);
 
                     // Room percentages are turned into covered area. For example, 80% sDA in a
-                    // room of 500 adds 400 to areaTotal1.
-                    areaTotal1 += (percentSdaPassing / 100.0) * room.Area;
-                    areaTotal2 += (percentAsePassing / 100.0) * room.Area;
+                    // room of 500 adds 400 to areaPassingSda.
+                    areaPassingSda += (percentSdaPassing / 100.0) * room.Area;
+                    areaFailingAse += (percentAseFailing / 100.0) * room.Area;
 
                     // The 3-point test is nested inside the 2-point test, so a room counted for 3
                     // points is always counted for 2 as well.
@@ -1852,12 +1847,12 @@ namespace ThresholdResults {
                         }
                     }
 
-                    if(percentAsePassing <= areaPercentFailingAse) {
-                        areaAseFail += (percentSdaPassing / 100.0) * room.Area;
+                    if(percentAseFailing <= areaPercentFailingAse) {
+                        areaPassingBoth += (percentSdaPassing / 100.0) * room.Area;
                         ++countAsePass;
                     } else {
                         areaFailingAseAndPassingSda += (percentSdaPassing / 100.0) * room.Area;
-                        areaPassingSda += room.Area;
+                        areaRoomsFailingAse += room.Area;
                         ++countAseFail;
                     }
                 }
@@ -1866,10 +1861,10 @@ namespace ThresholdResults {
             if(totalArea > 0) {
                 runJobsInfo.WholeBuildingResults[AnalysisInfo.DAPercentAreaRoomsSDA2] = (area2PtTotal / totalArea) * 100.0;
                 runJobsInfo.WholeBuildingResults[AnalysisInfo.DAPercentAreaRoomsSDA3] = (area3PtTotal / totalArea) * 100.0;
-                runJobsInfo.WholeBuildingResults[AnalysisInfo.DAPercentAreaRoomsFailingASE] = (areaPassingSda / totalArea) * 100.0;
-                runJobsInfo.WholeBuildingResults[AnalysisInfo.DAPercentBuildingAreaPassingBoth] = (areaAseFail / totalArea) * 100.0;
-                runJobsInfo.WholeBuildingResults[AnalysisInfo.DAPercentBuildingAreaPassingSDA] = (areaTotal1 / totalArea) * 100.0;
-                runJobsInfo.WholeBuildingResults[AnalysisInfo.DAPercentBuildingAreaFailingASE] = (areaTotal2 / totalArea) * 100.0;
+                runJobsInfo.WholeBuildingResults[AnalysisInfo.DAPercentAreaRoomsFailingASE] = (areaRoomsFailingAse / totalArea) * 100.0;
+                runJobsInfo.WholeBuildingResults[AnalysisInfo.DAPercentBuildingAreaPassingBoth] = (areaPassingBoth / totalArea) * 100.0;
+                runJobsInfo.WholeBuildingResults[AnalysisInfo.DAPercentBuildingAreaPassingSDA] = (areaPassingSda / totalArea) * 100.0;
+                runJobsInfo.WholeBuildingResults[AnalysisInfo.DAPercentBuildingAreaFailingASE] = (areaFailingAse / totalArea) * 100.0;
                 runJobsInfo.WholeBuildingResults[AnalysisInfo.DAPercentBldgAreaFailingAsePassingSda] = (areaFailingAseAndPassingSda / totalArea) * 100.0;
             } else {
                 RDALogger.LogMessage(RDALogger.MainLog, "No Room area Included in " + System.Reflection.MethodBase.GetCurrentMethod().Name);
@@ -1904,8 +1899,8 @@ namespace ThresholdResults {
             }
 
             if(numPlacedRooms > 0) {
-                runJobsInfo.WholeBuildingResults[AnalysisInfo.SolarAccessPercentPassing] = (double)solarAccessYesCount / (double)numPlacedRooms * 100.0;
-                runJobsInfo.WholeBuildingResults[AnalysisInfo.SolarAccessPercentAtZero] = (double)atZero / (double)numPlacedRooms * 100.0;
+                runJobsInfo.WholeBuildingResults[AnalysisInfo.SolarAccessPercentPassing] = (double)solarAccessYesCount / numPlacedRooms * 100.0;
+                runJobsInfo.WholeBuildingResults[AnalysisInfo.SolarAccessPercentAtZero] = (double)atZero / numPlacedRooms * 100.0;
             }
         }
 

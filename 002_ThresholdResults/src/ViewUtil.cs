@@ -1203,7 +1203,7 @@ namespace ThresholdResults
         /// </summary>
         public static Face GetGeometryFace(GeometryElement ge, out double z, bool top = true)
         {
-            Face topFace = null;
+            Face lowestFace = null;
             z = 10000.0;
             foreach (GeometryObject geomObj in ge)
             {
@@ -1224,7 +1224,7 @@ namespace ThresholdResults
                                 if (pf.Origin.Z < z)
                                 {
                                     z = pf.Origin.Z;
-                                    topFace = pf;
+                                    lowestFace = pf;
                                 }
                             }
                         }
@@ -1232,7 +1232,7 @@ namespace ThresholdResults
                 }
             }
 
-            return topFace;
+            return lowestFace;
         }
 
         /// <summary>
@@ -1245,7 +1245,7 @@ namespace ThresholdResults
         {
             // The lowest horizontal face wins, so a room spanning two levels is measured from its
             // floor and not from its upper surface.
-            Face topFace = null;
+            Face bottomFace = null;
             // Faces at or above 10000.0 are never chosen. With no horizontal planar face, the
             // method returns null.
             double z = 10000.0;
@@ -1264,7 +1264,7 @@ namespace ThresholdResults
                                 if (pf.Origin.Z < z)
                                 {
                                     z = pf.Origin.Z;
-                                    topFace = pf;
+                                    bottomFace = pf;
                                 }
                             }
                         }
@@ -1272,7 +1272,7 @@ namespace ThresholdResults
                 }
             }
 
-            return topFace;
+            return bottomFace;
         }
 
         /// <summary>
@@ -1520,19 +1520,19 @@ namespace ThresholdResults
                             }
 
                             // there is only one 3D view to check in the Document
-                            var vpsNew3D = new FilteredElementCollector(doc).OfClass(typeof(View3D)).ToElements();
+                            var views3D = new FilteredElementCollector(doc).OfClass(typeof(View3D)).ToElements();
                             var new3DViewName = Resources.LARViewName;
                             var old3DViewName = Resources.LARViewName0;
                             // The same rule applies to the 3D view: delete the old one if a new
                             // one exists, otherwise rename it.
-                            var threeRtn = vpsNew3D.Where(element => element.Name == new3DViewName)
+                            var new3DViews = views3D.Where(element => element.Name == new3DViewName)
                                 .Cast<View3D>().ToList();
 
                             foreach (View3D vp in
-                                vpsNew3D.Where(element => element.Name == old3DViewName).Cast<View3D>().ToList())
+                                views3D.Where(element => element.Name == old3DViewName).Cast<View3D>().ToList())
                             {
                                 // a new 3D view exists so delete the old one, otherwise rename it
-                                if (threeRtn.Any())
+                                if (new3DViews.Any())
                                 {
                                     vp.Document.Delete(vp.Id);
                                 }
