@@ -29,7 +29,7 @@ namespace ThresholdResults
             set => userRunName = value;
         }
         private int version = 1;
-        public int _Version_ { get => version; set => version = value; }
+        public int Version { get => version; set => version = value; }
         private string skyType = "";
         private string documentGuid;
         /// <summary>Revit model's guid on first job submission, used to see if run is for same model when updating runs under different guids</summary>
@@ -576,7 +576,7 @@ namespace ThresholdResults
                             {
                                 this.floorJobsInfos[i].Version = raasJob.Version;
                                 this.floorJobsInfos[i].JobPathInfo = raasJob.FullImageRemoteUrl;
-                                this.floorJobsInfos[i]._SceneJson_ = raasJob.SceneJson;
+                                this.floorJobsInfos[i].SceneJson = raasJob.SceneJson;
                                 // Cleared so the newly recorded path is treated as not yet
                                 // processed.
                                 this.floorJobsInfos[i].PathProcessed = false;

@@ -66,7 +66,7 @@ namespace ThresholdResults
             // field so the import methods can read it.
             if (saveLocal)
             {
-                if (_runJobsInfo._Version_ == 2)
+                if (_runJobsInfo.Version == 2)
                 {
                     TaskDialog td = new TaskDialog(Resources.Title)
                     {
@@ -99,14 +99,14 @@ namespace ThresholdResults
                 // The run version is taken from the first job. This assumes every job in the run
                 // shares one version, and it throws when the job list is empty. The log text
                 // prints the old value before the assignment.
-                if (_runJobsInfo._Version_ != runJobs[0].Version)
+                if (_runJobsInfo.Version != runJobs[0].Version)
                 {
-                    RDALogger.LogMessage(RDALogger.MainLog, "- *Updating Run Version from first job Version to v" + _runJobsInfo._Version_, 1);
-                    _runJobsInfo._Version_ = runJobs[0].Version;
+                    RDALogger.LogMessage(RDALogger.MainLog, "- *Updating Run Version from first job Version to v" + _runJobsInfo.Version, 1);
+                    _runJobsInfo.Version = runJobs[0].Version;
                 }
                 else
                 {
-                    RDALogger.LogMessage(RDALogger.MainLog, "- Run Version matches first job Version v" + _runJobsInfo._Version_, 1);
+                    RDALogger.LogMessage(RDALogger.MainLog, "- Run Version matches first job Version v" + _runJobsInfo.Version, 1);
                 }
                 RDALogger.LogMessage(RDALogger.MainLog, "- SaveResultsLocal is " + saveLocal, 1);
 

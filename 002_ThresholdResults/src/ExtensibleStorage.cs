@@ -15,7 +15,7 @@ namespace ThresholdResults
     private string jobPathInfo = string.Empty;
     private bool pathProcessed = false;
     private int version = -1;
-    private string _sceneJson_ = string.Empty;
+    private string sceneJson = string.Empty;
     private string framesJson = string.Empty;
     private JobStatus status;
 
@@ -29,7 +29,7 @@ namespace ThresholdResults
       this.floorId = floor;
       this.version = ver;
       this.pathProcessed = processed;
-      this._sceneJson_ = json; // Added in v2.2.
+      this.sceneJson = json; // Added in v2.2.
       this.jobPathInfo = pathinfo;
     }
 
@@ -69,10 +69,10 @@ namespace ThresholdResults
       set { this.version = value; }
     }
 
-    public string _SceneJson_
+    public string SceneJson
     {
-      get { return this._sceneJson_; }
-      set { this._sceneJson_ = value; }
+      get { return this.sceneJson; }
+      set { this.sceneJson = value; }
     }
 
     public JobStatus Status
@@ -476,9 +476,9 @@ namespace ThresholdResults
     /// These keys are not fields of the job sub-schema built below. Because a stored schema cannot
     /// gain fields under the same GUID, entities written with it will not carry them.
     /// </summary>
-    public static string _Version_ = "Version";  // New in v2.2  Used to keep track of each Floor's version number in the extensible storage
-    public static string _SceneJson_ = "SceneJson";  // New in v2.2  Used to save the json file string in the extensible storage
-    public static string _FramesJson_ = "FramesJson";  // New in v2.8 To hold the json string for the dynamic file of where the sun beam is at the different times.
+    public static string Version = "Version";  // New in v2.2  Used to keep track of each Floor's version number in the extensible storage
+    public static string SceneJson = "SceneJson";  // New in v2.2  Used to save the json file string in the extensible storage
+    public static string FramesJson = "FramesJson";  // New in v2.8 To hold the json string for the dynamic file of where the sun beam is at the different times.
 
     public static Schema GetOldSchema()
     {

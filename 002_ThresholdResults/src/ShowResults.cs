@@ -31,7 +31,7 @@ namespace ThresholdResults
             LARDataAccess.GetRunInfoForInsight(doc, ts, out string docName, out string station, out string place, out double lat, out double lon, out double timezone);
             AnalysisRunInfoLive run = new AnalysisRunInfoLive(doc.ProjectInformation.UniqueId, doc.GetHashCode())
             {
-                _Version_ = version, AnalysisType = LARDataAccess.GetLARAnalysisType(doc, ts), JobQuality = LARDataAccess.GetQualityFlag(doc, ts),
+                Version = version, AnalysisType = LARDataAccess.GetLARAnalysisType(doc, ts), JobQuality = LARDataAccess.GetQualityFlag(doc, ts),
                 DocumentNameOnSubmit = docName, WeatherStationOnSubmit = station, PlaceNameOnSubmit = place,
                 LatitudeOnSubmit = lat, LongitudeOnSubmit = lon, TimezoneOnSubmit = timezone,
                 UserRunName = LARDataAccess.GetUserRunName(doc, ts), UserDefinedTimes = LARDataAccess.GetUserDefinedTimes(doc, ts),
