@@ -221,9 +221,9 @@ namespace ThresholdResults
                     string path = fEnt.Get<string>(AnalaysisJobInfo.SDFPath);
                     bool pathProcessed = fEnt.Get<bool>(AnalaysisJobInfo.PathProcessed);
                     int version = 1;    // Legacy will always have to start at v1
-                    string analysisTypeName = "";
+                    string sceneJson = "";
 
-                    FloorJobInfo floorJobInfo = new FloorJobInfo(jobId, floorId, version, analysisTypeName, path, pathProcessed);
+                    FloorJobInfo floorJobInfo = new FloorJobInfo(jobId, floorId, version, sceneJson, path, pathProcessed);
 
                     jobs.Add(floorJobInfo);
                   }
@@ -951,12 +951,12 @@ namespace ThresholdResults
               string jobId = fEnt.Get<string>(AnalaysisJobInfo.JobId);
               string path = fEnt.Get<string>(AnalaysisJobInfo.SDFPath);
               bool pathProcessed = fEnt.Get<bool>(AnalaysisJobInfo.PathProcessed);
-              // Version and analysis type are not stored in the job layout, so every record read
-              // back has version 1 and an empty type name.
+              // Version and scene json are not stored in the job layout, so every record read
+              // back has version 1 and an empty scene json.
               int version = 1;
-              string analysisTypeName = "";
+              string sceneJson = "";
 
-              FloorJobInfo floorJobInfo = new FloorJobInfo(jobId, floorId, version, analysisTypeName, path, pathProcessed);
+              FloorJobInfo floorJobInfo = new FloorJobInfo(jobId, floorId, version, sceneJson, path, pathProcessed);
 
               jobsInfo.Add(floorJobInfo);
             }

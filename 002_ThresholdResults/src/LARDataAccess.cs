@@ -458,13 +458,13 @@ namespace ThresholdResults
                 string sdfPath = jobInfoEntity.Get<string>(AnalaysisJobInfo.SDFPath);
                 bool pathProcessed = jobInfoEntity.Get<bool>(AnalaysisJobInfo.PathProcessed);
 
-                // The version is taken from runVer, not from storage. The path info is filled only
-                // when runVer is above 1. Example: runVer 1 gives an empty JobPathInfo, runVer 2
+                // The version is taken from runVer, not from storage. The scene json is filled only
+                // when runVer is above 1. Example: runVer 1 gives an empty SceneJson, runVer 2
                 // gives the stored SDF path.
                 int version = runVer;
-                string jobPathInfo = runVer > 1 ? sdfPath : "";
+                string sceneJson = runVer > 1 ? sdfPath : "";
 
-                FloorJobInfo fjob = new FloorJobInfo(jobId, floorId, version, jobPathInfo, sdfPath, pathProcessed);
+                FloorJobInfo fjob = new FloorJobInfo(jobId, floorId, version, sceneJson, sdfPath, pathProcessed);
                 jobsInfo.Add(fjob);
             }
 
