@@ -528,33 +528,33 @@ namespace ThresholdResults
             if (GetLARAnalysisInfoEntity(revitDoc, timestamp, out larDataEntity, out analysisInfoEntity, false))
             {
                 // get the map and update all key/value pairs
-                IDictionary<string, string> existingNameVklaluePairs = null;
-                existingNameVklaluePairs = analysisInfoEntity.Get<IDictionary<string, string>>(AnalysisInfo.DataField);
-                if (existingNameVklaluePairs != null)
+                IDictionary<string, string> existingNameValuePairs = null;
+                existingNameValuePairs = analysisInfoEntity.Get<IDictionary<string, string>>(AnalysisInfo.DataField);
+                if (existingNameValuePairs != null)
                 {
                     // replace the value if the key is already in the map
                     foreach (KeyValuePair<string, string> kvp in nameValuePairs)
                     {
-                        if (existingNameVklaluePairs.ContainsKey(kvp.Key))
+                        if (existingNameValuePairs.ContainsKey(kvp.Key))
                         {
-                            existingNameVklaluePairs[kvp.Key] = kvp.Value;
+                            existingNameValuePairs[kvp.Key] = kvp.Value;
                         }
                         else
                         {
-                            existingNameVklaluePairs.Add(kvp.Key, kvp.Value);
+                            existingNameValuePairs.Add(kvp.Key, kvp.Value);
                         }
                     }
-                    analysisInfoEntity.Set<IDictionary<string, string>>(AnalysisInfo.DataField, existingNameVklaluePairs);
+                    analysisInfoEntity.Set<IDictionary<string, string>>(AnalysisInfo.DataField, existingNameValuePairs);
                 }
                 else
                 {
                     // create a new one!
-                    existingNameVklaluePairs = new Dictionary<string, string>();
+                    existingNameValuePairs = new Dictionary<string, string>();
                     foreach (KeyValuePair<string, string> kvp in nameValuePairs)
                     {
-                        existingNameVklaluePairs.Add(kvp.Key, kvp.Value);
+                        existingNameValuePairs.Add(kvp.Key, kvp.Value);
                     }
-                    analysisInfoEntity.Set<IDictionary<string, string>>(AnalysisInfo.DataField, existingNameVklaluePairs);
+                    analysisInfoEntity.Set<IDictionary<string, string>>(AnalysisInfo.DataField, existingNameValuePairs);
                 }
 
                 SaveAnalysisEntity(revitDoc, analysisInfoEntity, larDataEntity, timestamp);
@@ -724,9 +724,9 @@ namespace ThresholdResults
             RDALogger.LogMessage(RDALogger.MainLog, "- spdDesignOptionActiveName: " + spdDesignOptionActiveName, 3);
             SetAnalysisInfoValue(revitDoc, AnalysisInfo.SpdDesignOptionActiveName, spdDesignOptionActiveName, timestamp);
             // 4 - spdViewDesignOptionPrimaryIds
-            string dels = string.Join<int>(",", spdDesignOptionPrimaryIds);
-            RDALogger.LogMessage(RDALogger.MainLog, "- SpdPrimaryDesignOptionIds: " + dels, 3);
-            SetAnalysisInfoValue(revitDoc, AnalysisInfo.SpdDesignOptionPrimaryIds, dels, timestamp);
+            string ids = string.Join<int>(",", spdDesignOptionPrimaryIds);
+            RDALogger.LogMessage(RDALogger.MainLog, "- SpdPrimaryDesignOptionIds: " + ids, 3);
+            SetAnalysisInfoValue(revitDoc, AnalysisInfo.SpdDesignOptionPrimaryIds, ids, timestamp);
             // 5 - spdViewDesignOptionPrimaryNames
             string names = string.Join(",", spdDesignOptionPrimaryNames);
             RDALogger.LogMessage(RDALogger.MainLog, "- SpdPrimaryDesignOptionNames: " + names, 3);
@@ -812,10 +812,10 @@ namespace ThresholdResults
                 var idsAsStrings = value.Split(',').ToList();
                 foreach (string idStr in idsAsStrings)
                 {
-                    int temp;
-                    if (int.TryParse(idStr, out temp))
+                    int id;
+                    if (int.TryParse(idStr, out id))
                     {
-                        spdDesignOptionPrimaryIds.Add(temp);
+                        spdDesignOptionPrimaryIds.Add(id);
                     }
                 }
             }
@@ -1412,36 +1412,36 @@ namespace ThresholdResults
         {
             // 32 is the fallback height when no run is stored or the value fails to parse.
             // Double.Parse throws on bad text, and the catch keeps the fallback.
-            double planeHeght = 32.0f;
+            double planeHeight = 32.0f;
             string fieldValue;
             if (GetAnalysisInfoValue(revitDoc, AnalysisInfo.AnalysisPlaneHeight, pending, out fieldValue))
             {
                 try
                 {
-                    planeHeght = Double.Parse(fieldValue);
+                    planeHeight = Double.Parse(fieldValue);
                 }
                 catch
                 {
                 }
             }
-            return planeHeght;
+            return planeHeight;
         }
 
         public static double GetAnalysisPlaneHeightValue(Document revitDoc, string timestamp)
         {
-            double planeHeght = 32.0f;
+            double planeHeight = 32.0f;
             string fieldValue;
             if (GetAnalysisInfoValue(revitDoc, AnalysisInfo.AnalysisPlaneHeight, timestamp, out fieldValue))
             {
                 try
                 {
-                    planeHeght = Double.Parse(fieldValue);
+                    planeHeight = Double.Parse(fieldValue);
                 }
                 catch
                 {
                 }
             }
-            return planeHeght;
+            return planeHeight;
         }
         #endregion
 
@@ -1791,12 +1791,12 @@ namespace ThresholdResults
                                 AggregateResultPoint pt = new AggregateResultPoint(point);
                                 if (nameValuePairs.ContainsKey(ResultPoint.DirectSunHours))
                                 {
-                                    string pftValues = nameValuePairs[ResultPoint.DirectSunHours];
-                                    pt.SetPassingHours(AggregateResultPoint.GetBitArrayFromString(pftValues));
+                                    string passingHours = nameValuePairs[ResultPoint.DirectSunHours];
+                                    pt.SetPassingHours(AggregateResultPoint.GetBitArrayFromString(passingHours));
                                     // The total hour count is taken as the length of the stored
                                     // string, so that string must hold exactly one character per
                                     // simulated hour.
-                                    pt.SetTotalHours(pftValues.Length);
+                                    pt.SetTotalHours(passingHours.Length);
                                 }
                                 resultSet.Add(pt as ResultPointBase);
                             }
