@@ -695,8 +695,8 @@ namespace ThresholdResults
     public static bool GetThresholdValues(Document revitDoc, out double minThreshold, out double maxThreshold)
     {
       bool status = true;
-      minThreshold = (double)10 / (double)ResultsDataUtil.LuxConversion;
-      maxThreshold = (double)500 / (double)ResultsDataUtil.LuxConversion;
+      minThreshold = 10 / ResultsDataUtil.LuxConversion;
+      maxThreshold = 500 / ResultsDataUtil.LuxConversion;
       try
       {
         Schema schema = Schema.Lookup(guidLEEDAnalysisParamsV2);

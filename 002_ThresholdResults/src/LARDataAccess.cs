@@ -1798,7 +1798,7 @@ namespace ThresholdResults
                                     // simulated hour.
                                     pt.SetTotalHours(passingHours.Length);
                                 }
-                                resultSet.Add(pt as ResultPointBase);
+                                resultSet.Add(pt);
                             }
                             // for sDA aggregate results!
                             else if (analysisType == AnalysisType.sDA || analysisType == AnalysisType.sDAinsight)
@@ -1829,7 +1829,7 @@ namespace ThresholdResults
                                     }
                                 }
 
-                                resultSet.Add(pt as ResultPointBase);
+                                resultSet.Add(pt);
                             }
                         }
                     }
