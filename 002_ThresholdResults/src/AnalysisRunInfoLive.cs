@@ -195,7 +195,7 @@ namespace ThresholdResults
         /// <summary>The sDA 2-Pt Limit for inclusion in the results</summary>
         private int sDATwoPoints = 55;
         /// <summary>The sDA 3-Pt Limit for inclusion in the results</summary>
-        private int sDATrePoints = 75;
+        private int sDAThreePoints = 75;
         /// <summary>The ASE Illuminance threshold</summary>
         private int aSEIllumThresh = 1000;
         /// <summary>The ASE Numbr of Hours threshold</summary>
@@ -218,7 +218,7 @@ namespace ThresholdResults
         /// <summary>sda 2 point lowest reference for sda results</summary>
         public int SDA2PtThresh { get => sDATwoPoints; set => sDATwoPoints = value; }
         /// <summary>sda 3 point lowest reference for sda results</summary>
-        public int SDA3PtThresh { get => sDATrePoints; set => sDATrePoints = value; }
+        public int SDA3PtThresh { get => sDAThreePoints; set => sDAThreePoints = value; }
         /// <summary>ase illuminance threshold</summary>
         public int ASEIllumThresh { get => aSEIllumThresh; set => aSEIllumThresh = value; }
         /// <summary>ase number of hours threshold</summary>
@@ -384,7 +384,7 @@ namespace ThresholdResults
             this.aSEIllumThresh = runInfo.ASEIllumThresh;
             this.aSENumHrThresh = runInfo.ASENumHrThresh;
             this.sDATwoPoints = runInfo.SDA2PtThresh;
-            this.sDATrePoints = runInfo.SDA3PtThresh;
+            this.sDAThreePoints = runInfo.SDA3PtThresh;
             this.aSEFailThresh = runInfo.ASEArPctThresh;
             this.analysisType = runInfo.AnalysisType;
             // The floor, floor-job and environment lists are shared with the source run, not
