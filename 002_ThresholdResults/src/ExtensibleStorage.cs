@@ -840,13 +840,13 @@ namespace ThresholdResults
         guid = AnalysisInfo.GetSchema().GUID;
         // Pending and saved analysis infos share one sub-schema, so an entry can move between the
         // pending slot and the saved list.
-        FieldBuilder fieldBuilder2 = schemaBuilder.AddSimpleField(AnalysisInfoPending, typeof(Entity));
-        fieldBuilder2.SetSubSchemaGUID(guid);
-        fieldBuilder2.SetDocumentation("The analysis info used for the pending analysis run.");
+        FieldBuilder pendingInfoBuilder = schemaBuilder.AddSimpleField(AnalysisInfoPending, typeof(Entity));
+        pendingInfoBuilder.SetSubSchemaGUID(guid);
+        pendingInfoBuilder.SetDocumentation("The analysis info used for the pending analysis run.");
 
-        FieldBuilder fieldBuilder3 = schemaBuilder.AddArrayField(AnalyisInfo, typeof(Entity));
-        fieldBuilder3.SetSubSchemaGUID(guid);
-        fieldBuilder3.SetDocumentation("List of the analysis info used for the saved analysis results.");
+        FieldBuilder savedInfosBuilder = schemaBuilder.AddArrayField(AnalyisInfo, typeof(Entity));
+        savedInfosBuilder.SetSubSchemaGUID(guid);
+        savedInfosBuilder.SetDocumentation("List of the analysis info used for the saved analysis results.");
 
         schemaBuilder.AddMapField(LARData.DataField, typeof(string), typeof(string)).SetDocumentation("Map to store various fields for the analysis.");
 
