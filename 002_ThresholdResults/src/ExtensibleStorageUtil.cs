@@ -2229,10 +2229,10 @@ namespace ThresholdResults
         AnalysisType type = GetPendingAnalysisType(revitDoc);
         SetAnalysisType(revitDoc, type.ToString());
 
-        double amGHI1, amDNI1, amDHI1, pmGHI1, pmDNI1, pmDHI1;
-        if (GetPendingSolarValues(revitDoc, out amGHI1, out amDNI1, out amDHI1, out pmGHI1, out pmDNI1, out pmDHI1))
+        double amGHI, amDNI, amDHI, pmGHI, pmDNI, pmDHI;
+        if (GetPendingSolarValues(revitDoc, out amGHI, out amDNI, out amDHI, out pmGHI, out pmDNI, out pmDHI))
         {
-          SetSolarValues(revitDoc, amGHI1, amDNI1, amDHI1, pmGHI1, pmDNI1, pmDHI1);
+          SetSolarValues(revitDoc, amGHI, amDNI, amDHI, pmGHI, pmDNI, pmDHI);
         }
         else
         {
