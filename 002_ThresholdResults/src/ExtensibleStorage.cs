@@ -15,7 +15,7 @@ namespace ThresholdResults
     private string jobPathInfo = string.Empty;
     private bool pathProcessed = false;
     private int version = -1;
-    private string _sceneJson_ = string.Empty;
+    private string sceneJson = string.Empty;
     private string framesJson = string.Empty;
     private JobStatus status;
 
@@ -29,7 +29,7 @@ namespace ThresholdResults
       this.floorId = floor;
       this.version = ver;
       this.pathProcessed = processed;
-      this._sceneJson_ = json; // Added in v2.2.
+      this.sceneJson = json; // Added in v2.2.
       this.jobPathInfo = pathinfo;
     }
 
@@ -69,10 +69,10 @@ namespace ThresholdResults
       set { this.version = value; }
     }
 
-    public string _SceneJson_
+    public string SceneJson
     {
-      get { return this._sceneJson_; }
-      set { this._sceneJson_ = value; }
+      get { return this.sceneJson; }
+      set { this.sceneJson = value; }
     }
 
     public JobStatus Status
@@ -476,9 +476,9 @@ namespace ThresholdResults
     /// These keys are not fields of the job sub-schema built below. Because a stored schema cannot
     /// gain fields under the same GUID, entities written with it will not carry them.
     /// </summary>
-    public static string _Version_ = "Version";  // New in v2.2  Used to keep track of each Floor's version number in the extensible storage
-    public static string _SceneJson_ = "SceneJson";  // New in v2.2  Used to save the json file string in the extensible storage
-    public static string _FramesJson_ = "FramesJson";  // New in v2.8 To hold the json string for the dynamic file of where the sun beam is at the different times.
+    public static string Version = "Version";  // New in v2.2  Used to keep track of each Floor's version number in the extensible storage
+    public static string SceneJson = "SceneJson";  // New in v2.2  Used to save the json file string in the extensible storage
+    public static string FramesJson = "FramesJson";  // New in v2.8 To hold the json string for the dynamic file of where the sun beam is at the different times.
 
     public static Schema GetOldSchema()
     {
@@ -840,13 +840,13 @@ namespace ThresholdResults
         guid = AnalysisInfo.GetSchema().GUID;
         // Pending and saved analysis infos share one sub-schema, so an entry can move between the
         // pending slot and the saved list.
-        FieldBuilder fieldBuilder2 = schemaBuilder.AddSimpleField(AnalysisInfoPending, typeof(Entity));
-        fieldBuilder2.SetSubSchemaGUID(guid);
-        fieldBuilder2.SetDocumentation("The analysis info used for the pending analysis run.");
+        FieldBuilder pendingInfoBuilder = schemaBuilder.AddSimpleField(AnalysisInfoPending, typeof(Entity));
+        pendingInfoBuilder.SetSubSchemaGUID(guid);
+        pendingInfoBuilder.SetDocumentation("The analysis info used for the pending analysis run.");
 
-        FieldBuilder fieldBuilder3 = schemaBuilder.AddArrayField(AnalyisInfo, typeof(Entity));
-        fieldBuilder3.SetSubSchemaGUID(guid);
-        fieldBuilder3.SetDocumentation("List of the analysis info used for the saved analysis results.");
+        FieldBuilder savedInfosBuilder = schemaBuilder.AddArrayField(AnalyisInfo, typeof(Entity));
+        savedInfosBuilder.SetSubSchemaGUID(guid);
+        savedInfosBuilder.SetDocumentation("List of the analysis info used for the saved analysis results.");
 
         schemaBuilder.AddMapField(LARData.DataField, typeof(string), typeof(string)).SetDocumentation("Map to store various fields for the analysis.");
 

@@ -221,9 +221,9 @@ namespace ThresholdResults
                     string path = fEnt.Get<string>(AnalaysisJobInfo.SDFPath);
                     bool pathProcessed = fEnt.Get<bool>(AnalaysisJobInfo.PathProcessed);
                     int version = 1;    // Legacy will always have to start at v1
-                    string analysisTypeName = "";
+                    string sceneJson = "";
 
-                    FloorJobInfo floorJobInfo = new FloorJobInfo(jobId, floorId, version, analysisTypeName, path, pathProcessed);
+                    FloorJobInfo floorJobInfo = new FloorJobInfo(jobId, floorId, version, sceneJson, path, pathProcessed);
 
                     jobs.Add(floorJobInfo);
                   }
@@ -695,8 +695,8 @@ namespace ThresholdResults
     public static bool GetThresholdValues(Document revitDoc, out double minThreshold, out double maxThreshold)
     {
       bool status = true;
-      minThreshold = (double)10 / (double)ResultsDataUtil.LuxConversion;
-      maxThreshold = (double)500 / (double)ResultsDataUtil.LuxConversion;
+      minThreshold = 10 / ResultsDataUtil.LuxConversion;
+      maxThreshold = 500 / ResultsDataUtil.LuxConversion;
       try
       {
         Schema schema = Schema.Lookup(guidLEEDAnalysisParamsV2);
@@ -951,12 +951,12 @@ namespace ThresholdResults
               string jobId = fEnt.Get<string>(AnalaysisJobInfo.JobId);
               string path = fEnt.Get<string>(AnalaysisJobInfo.SDFPath);
               bool pathProcessed = fEnt.Get<bool>(AnalaysisJobInfo.PathProcessed);
-              // Version and analysis type are not stored in the job layout, so every record read
-              // back has version 1 and an empty type name.
+              // Version and scene json are not stored in the job layout, so every record read
+              // back has version 1 and an empty scene json.
               int version = 1;
-              string analysisTypeName = "";
+              string sceneJson = "";
 
-              FloorJobInfo floorJobInfo = new FloorJobInfo(jobId, floorId, version, analysisTypeName, path, pathProcessed);
+              FloorJobInfo floorJobInfo = new FloorJobInfo(jobId, floorId, version, sceneJson, path, pathProcessed);
 
               jobsInfo.Add(floorJobInfo);
             }
@@ -2229,10 +2229,10 @@ namespace ThresholdResults
         AnalysisType type = GetPendingAnalysisType(revitDoc);
         SetAnalysisType(revitDoc, type.ToString());
 
-        double amGHI1, amDNI1, amDHI1, pmGHI1, pmDNI1, pmDHI1;
-        if (GetPendingSolarValues(revitDoc, out amGHI1, out amDNI1, out amDHI1, out pmGHI1, out pmDNI1, out pmDHI1))
+        double amGHI, amDNI, amDHI, pmGHI, pmDNI, pmDHI;
+        if (GetPendingSolarValues(revitDoc, out amGHI, out amDNI, out amDHI, out pmGHI, out pmDNI, out pmDHI))
         {
-          SetSolarValues(revitDoc, amGHI1, amDNI1, amDHI1, pmGHI1, pmDNI1, pmDHI1);
+          SetSolarValues(revitDoc, amGHI, amDNI, amDHI, pmGHI, pmDNI, pmDHI);
         }
         else
         {
