@@ -158,8 +158,8 @@ namespace ThresholdResults
             {
               bool pathProcessed = ent.Get<bool>("PathProcessed");
               string sdfPath = ent.Get<string>("SDFPath");
-              // V1 stored no job id or analysis type. Records get an empty job id, version 1 and
-              // an empty type name.
+              // V1 stored no job id or scene json. Records get an empty job id, version 1 and
+              // an empty scene json.
               FloorJobInfo floorJobInfo = new FloorJobInfo("", floor.Id, 1, "", sdfPath, pathProcessed);
               jobs.Add(floorJobInfo);
               // The entity is deleted during the walk, so a second conversion of the same document
