@@ -13,28 +13,28 @@ namespace InsolationAnalysis.DebugUI
   {
     static readonly double PI = Math.PI;
     /// <summary>
-    /// Everywhere in this control the 72-wide dimension is indexed first, including through the alt
-    /// parameter of the setters.
+    /// Everywhere in this control the 72-wide azimuth dimension is indexed first, as in the
+    /// setters.
     /// </summary>
-    static readonly int ECO_MASK_ALT_SEGMENTS = 72;
-    static readonly int ECO_MASK_AZI_SEGMENTS = 18;
+    static readonly int ECO_MASK_AZI_SEGMENTS = 72;
+    static readonly int ECO_MASK_ALT_SEGMENTS = 18;
 
     Region m_Region;
-    Color[,] ShadingColors = new Color[ECO_MASK_ALT_SEGMENTS, ECO_MASK_AZI_SEGMENTS];
-    float[,] ShadingValues = new float[ECO_MASK_ALT_SEGMENTS, ECO_MASK_AZI_SEGMENTS];
-    Brush[,] ShadingBrushes = new Brush[ECO_MASK_ALT_SEGMENTS, ECO_MASK_AZI_SEGMENTS];
-    GraphicsPath[,] ShadingPaths = new GraphicsPath[ECO_MASK_ALT_SEGMENTS, ECO_MASK_AZI_SEGMENTS];
-    Region[,] ShadingRegions = new Region[ECO_MASK_ALT_SEGMENTS, ECO_MASK_AZI_SEGMENTS];
-    bool[,] HighLightBorder = new bool[ECO_MASK_ALT_SEGMENTS, ECO_MASK_AZI_SEGMENTS];
+    Color[,] ShadingColors = new Color[ECO_MASK_AZI_SEGMENTS, ECO_MASK_ALT_SEGMENTS];
+    float[,] ShadingValues = new float[ECO_MASK_AZI_SEGMENTS, ECO_MASK_ALT_SEGMENTS];
+    Brush[,] ShadingBrushes = new Brush[ECO_MASK_AZI_SEGMENTS, ECO_MASK_ALT_SEGMENTS];
+    GraphicsPath[,] ShadingPaths = new GraphicsPath[ECO_MASK_AZI_SEGMENTS, ECO_MASK_ALT_SEGMENTS];
+    Region[,] ShadingRegions = new Region[ECO_MASK_AZI_SEGMENTS, ECO_MASK_ALT_SEGMENTS];
+    bool[,] HighLightBorder = new bool[ECO_MASK_AZI_SEGMENTS, ECO_MASK_ALT_SEGMENTS];
     ToolTip m_ToolTip = new ToolTip();
 
     public SkyDomeDebugCtrl()
     {
       // Cells start with random colours and look random until a view sets them.
       Random rand = new Random();
-      for (int i = 0; i < ECO_MASK_ALT_SEGMENTS; ++i)
+      for (int i = 0; i < ECO_MASK_AZI_SEGMENTS; ++i)
       {
-        for (int j = 0; j < ECO_MASK_AZI_SEGMENTS; ++j)
+        for (int j = 0; j < ECO_MASK_ALT_SEGMENTS; ++j)
         {
           ShadingColors[i, j] = Color.FromArgb(rand.Next(255), rand.Next(255), rand.Next(255));
           ShadingBrushes[i, j] = new SolidBrush(ShadingColors[i, j]);
@@ -42,17 +42,17 @@ namespace InsolationAnalysis.DebugUI
       }
     }
 
-    public void SetSegmentColor(int alt, int azi, Color color)
+    public void SetSegmentColor(int azi, int alt, Color color)
     {
-      ShadingColors[alt, azi] = color;
+      ShadingColors[azi, alt] = color;
 
-      ShadingBrushes[alt, azi].Dispose();
-      ShadingBrushes[alt, azi] = new SolidBrush(ShadingColors[alt, azi]);
+      ShadingBrushes[azi, alt].Dispose();
+      ShadingBrushes[azi, alt] = new SolidBrush(ShadingColors[azi, alt]);
     }
 
-    public void SetSegmentValue(int alt, int azi, float value)
+    public void SetSegmentValue(int azi, int alt, float value)
     {
-      ShadingValues[alt, azi] = value;
+      ShadingValues[azi, alt] = value;
     }
 
     /// <summary>
@@ -71,9 +71,9 @@ namespace InsolationAnalysis.DebugUI
         e.Graphics.DrawString("E", font, Brushes.Black, Width - 10, Height / 2 - 5);
       }
 
-      for (int i = 0; i < ECO_MASK_ALT_SEGMENTS; ++i)
+      for (int i = 0; i < ECO_MASK_AZI_SEGMENTS; ++i)
       {
-        for (int j = 0; j < ECO_MASK_AZI_SEGMENTS; ++j)
+        for (int j = 0; j < ECO_MASK_ALT_SEGMENTS; ++j)
         {
           e.Graphics.FillRegion(ShadingBrushes[i, j],
             ShadingRegions[i, j]);
@@ -105,17 +105,17 @@ namespace InsolationAnalysis.DebugUI
       double yStart, yEnd, anglestart, angleend;
       // This is the ring thickness. With Width 337, totalOfRegion is 317 and each of the 18 rings
       // is 317/36, about 8.8 pixels.
-      double width = (double)totalOfRegion / ECO_MASK_AZI_SEGMENTS / 2;
-      double height = 2 * PI / ECO_MASK_ALT_SEGMENTS;
+      double width = (double)totalOfRegion / ECO_MASK_ALT_SEGMENTS / 2;
+      double height = 2 * PI / ECO_MASK_AZI_SEGMENTS;
 
-      for (int i = 0; i < ECO_MASK_ALT_SEGMENTS; ++i)
+      for (int i = 0; i < ECO_MASK_AZI_SEGMENTS; ++i)
       {
         // Each sector is 5 degrees wide. The -PI/2 offset puts sector 0 at the top (north), and
         // because screen y points down, the index grows clockwise towards east.
         angleend = height * i - PI / 2;
         anglestart = height * (i + 1) - PI / 2;
 
-        for (int j = 0; j < ECO_MASK_AZI_SEGMENTS; ++j)
+        for (int j = 0; j < ECO_MASK_ALT_SEGMENTS; ++j)
         {
           // Ring 0 is the outermost and ring 17 reaches the centre. Integer division makes
           // totalOfRegion / 2 equal 158 when totalOfRegion is 317.
@@ -160,9 +160,9 @@ namespace InsolationAnalysis.DebugUI
       using Graphics g = Graphics.FromHwnd(Handle);
 
       bool isFound = false;
-      for (int i = 0; i < ECO_MASK_ALT_SEGMENTS; ++i)
+      for (int i = 0; i < ECO_MASK_AZI_SEGMENTS; ++i)
       {
-        for (int j = 0; j < ECO_MASK_AZI_SEGMENTS; ++j)
+        for (int j = 0; j < ECO_MASK_ALT_SEGMENTS; ++j)
         {
           // Hit testing uses each cell's exact shape. On a shared edge the first matching index
           // wins, and only that cell is highlighted.
