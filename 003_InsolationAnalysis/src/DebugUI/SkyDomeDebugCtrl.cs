@@ -102,36 +102,36 @@ namespace InsolationAnalysis.DebugUI
       totalOfRegion -= 20;
 
       int centerX = Width / 2, centerY = Width / 2;
-      double yStart, yEnd, anglestart, angleend;
+      double innerRadius, outerRadius, anglestart, angleend;
       // This is the ring thickness. With Width 337, totalOfRegion is 317 and each of the 18 rings
       // is 317/36, about 8.8 pixels.
-      double width = (double)totalOfRegion / ECO_MASK_ALT_SEGMENTS / 2;
-      double height = 2 * PI / ECO_MASK_AZI_SEGMENTS;
+      double ringWidth = (double)totalOfRegion / ECO_MASK_ALT_SEGMENTS / 2;
+      double sectorAngle = 2 * PI / ECO_MASK_AZI_SEGMENTS;
 
       for (int i = 0; i < ECO_MASK_AZI_SEGMENTS; ++i)
       {
         // Each sector is 5 degrees wide. The -PI/2 offset puts sector 0 at the top (north), and
         // because screen y points down, the index grows clockwise towards east.
-        angleend = height * i - PI / 2;
-        anglestart = height * (i + 1) - PI / 2;
+        angleend = sectorAngle * i - PI / 2;
+        anglestart = sectorAngle * (i + 1) - PI / 2;
 
         for (int j = 0; j < ECO_MASK_ALT_SEGMENTS; ++j)
         {
           // Ring 0 is the outermost and ring 17 reaches the centre. Integer division makes
           // totalOfRegion / 2 equal 158 when totalOfRegion is 317.
-          yStart = totalOfRegion / 2 - width * (j + 1);
-          yEnd = totalOfRegion / 2 - width * j;
+          innerRadius = totalOfRegion / 2 - ringWidth * (j + 1);
+          outerRadius = totalOfRegion / 2 - ringWidth * j;
           // Each cell has four straight edges, so its inner and outer arcs are approximated by
           // chords.
           GraphicsPath shadingPath = new GraphicsPath();
-          shadingPath.AddLine((float)(yStart * Math.Cos(angleend) + centerX), (float)(yStart * Math.Sin(angleend) + centerY),
-                              (float)(yEnd * Math.Cos(angleend) + centerX), (float)(yEnd * Math.Sin(angleend) + centerY));
-          shadingPath.AddLine((float)(yEnd * Math.Cos(angleend) + centerX), (float)(yEnd * Math.Sin(angleend) + centerY),
-                              (float)(yEnd * Math.Cos(anglestart) + centerX), (float)(yEnd * Math.Sin(anglestart) + centerY));
-          shadingPath.AddLine((float)(yEnd * Math.Cos(anglestart) + centerX), (float)(yEnd * Math.Sin(anglestart) + centerY),
-                              (float)(yStart * Math.Cos(anglestart) + centerX), (float)(yStart * Math.Sin(anglestart) + centerY));
-          shadingPath.AddLine((float)(yStart * Math.Cos(anglestart) + centerX), (float)(yStart * Math.Sin(anglestart) + centerY),
-                              (float)(yStart * Math.Cos(angleend) + centerX), (float)(yStart * Math.Sin(angleend) + centerY));
+          shadingPath.AddLine((float)(innerRadius * Math.Cos(angleend) + centerX), (float)(innerRadius * Math.Sin(angleend) + centerY),
+                              (float)(outerRadius * Math.Cos(angleend) + centerX), (float)(outerRadius * Math.Sin(angleend) + centerY));
+          shadingPath.AddLine((float)(outerRadius * Math.Cos(angleend) + centerX), (float)(outerRadius * Math.Sin(angleend) + centerY),
+                              (float)(outerRadius * Math.Cos(anglestart) + centerX), (float)(outerRadius * Math.Sin(anglestart) + centerY));
+          shadingPath.AddLine((float)(outerRadius * Math.Cos(anglestart) + centerX), (float)(outerRadius * Math.Sin(anglestart) + centerY),
+                              (float)(innerRadius * Math.Cos(anglestart) + centerX), (float)(innerRadius * Math.Sin(anglestart) + centerY));
+          shadingPath.AddLine((float)(innerRadius * Math.Cos(anglestart) + centerX), (float)(innerRadius * Math.Sin(anglestart) + centerY),
+                              (float)(innerRadius * Math.Cos(angleend) + centerX), (float)(innerRadius * Math.Sin(angleend) + centerY));
 
           ShadingPaths[i, j]?.Dispose();
           ShadingPaths[i, j] = shadingPath;
