@@ -47,7 +47,7 @@ namespace InsolationAnalysis.DebugUI
       m_CalculationPoints = calculationPoints;
       if (m_CalculationPoints != null && m_CalculationPoints.Count > 1)
       {
-        numericUpDown_CPIndex.Value = (decimal)(m_CalculationPoints.Count / 2);
+        numericUpDown_CPIndex.Value = m_CalculationPoints.Count / 2;
         ViewShadingMask();
       }
     }
