@@ -525,8 +525,8 @@ namespace InsolationAnalysis
             }
 
             // now look for the default settings for the Payback study type
-            ElementId DaylightStyleId = AnalysisDisplayStyle.FindByName(activeView.Document, InsolationAnalysis.Properties.Resources.AVFStyle_SolarAnalysisPVDefault);
-            if (ElementId.InvalidElementId == DaylightStyleId)
+            ElementId pvStyleId = AnalysisDisplayStyle.FindByName(activeView.Document, InsolationAnalysis.Properties.Resources.AVFStyle_SolarAnalysisPVDefault);
+            if (ElementId.InvalidElementId == pvStyleId)
             {
                 //create a new AnalysisDisplayStyle
                 AnalysisDisplayColoredSurfaceSettings coloredSurfaceSettings = new AnalysisDisplayColoredSurfaceSettings();
@@ -542,7 +542,7 @@ namespace InsolationAnalysis
                 colorSettings.SetIntermediateColors(colorEntries);
                 AnalysisDisplayLegendSettings legendSettings = new AnalysisDisplayLegendSettings();
                 legendSettings.ShowLegend = true;
-                DaylightStyleId = AnalysisDisplayStyle.CreateAnalysisDisplayStyle(activeView.Document, InsolationAnalysis.Properties.Resources.AVFStyle_SolarAnalysisPVDefault, coloredSurfaceSettings, colorSettings, legendSettings).Id;
+                pvStyleId = AnalysisDisplayStyle.CreateAnalysisDisplayStyle(activeView.Document, InsolationAnalysis.Properties.Resources.AVFStyle_SolarAnalysisPVDefault, coloredSurfaceSettings, colorSettings, legendSettings).Id;
             }
 
             // A style is assigned only when the view had none, so a style the user set on the view
@@ -552,7 +552,7 @@ namespace InsolationAnalysis
                 if (studyType == 0) // solar
                     activeView.AnalysisDisplayStyleId = solarStyleId;
                 else
-                    activeView.AnalysisDisplayStyleId = DaylightStyleId;
+                    activeView.AnalysisDisplayStyleId = pvStyleId;
             }
         }
         /// <summary>
