@@ -168,7 +168,7 @@ namespace InsolationAnalysis
                     thisSchema.SetUnits(unitNames, unitFactors);
                     // On a newly created manager this still sees the default measurement; the
                     // value is set again below, after CurrentMeasurement is assigned.
-                    if (2 == sfm.CurrentMeasurement) // payback
+                    if ((int)EnumPVResultAccumulator.Payback == sfm.CurrentMeasurement) // payback
                     {
                         thisSchema.CurrentUnits = 3; // years
                     }
@@ -202,7 +202,7 @@ namespace InsolationAnalysis
             sfm.CurrentMeasurement = (int)calcSetting.ResultAccumulator;
 
             // PV payback automatically reverts to years as unit
-            if (2 == sfm.CurrentMeasurement)
+            if ((int)EnumPVResultAccumulator.Payback == sfm.CurrentMeasurement)
             {
                 thisSchema.CurrentUnits = 3; // years
             }
@@ -441,7 +441,7 @@ namespace InsolationAnalysis
                     AnalysisResultSchema resultSchema = sfm.GetResultSchema(schemaIndex);
                     // Here analysisType 1 is the PV study, measurement 2 is payback, and unit
                     // index 3 is years.
-                    if (1 == analysisType && 2 == sfm.CurrentMeasurement) // PV payback
+                    if (1 == analysisType && (int)EnumPVResultAccumulator.Payback == sfm.CurrentMeasurement) // PV payback
                     {
                         resultSchema.CurrentUnits = 3; // years
                         sfm.SetResultSchema(schemaIndex, resultSchema);
