@@ -853,12 +853,12 @@ namespace InsolationAnalysis
         /// Display style changed event handling
         /// </summary>
         /// <param name="view"></param>
-        /// <param name="locationId"></param>
-        public void OnDisplayStyleChanged(Autodesk.Revit.DB.View view, ElementId locationId)
+        /// <param name="displayStyleId"></param>
+        public void OnDisplayStyleChanged(Autodesk.Revit.DB.View view, ElementId displayStyleId)
         {
             if (null != DisplayStyleChanged)
             {
-                DisplayStyleChanged(this, new DisplayStyleChangedEventArgs(view, locationId));
+                DisplayStyleChanged(this, new DisplayStyleChangedEventArgs(view, displayStyleId));
             }
         }
 
