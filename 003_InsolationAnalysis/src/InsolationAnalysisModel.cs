@@ -418,8 +418,8 @@ namespace InsolationAnalysis
                     weatherStationId = weatherStationId.Substring(0, us);
                 }
                 //Eliminate 'Invalid ThorClient Stations'
-                int intd;
-                if (int.TryParse(weatherStationId, out intd))
+                int stationNumber;
+                if (int.TryParse(weatherStationId, out stationNumber))
                 {
                     // This id is handled as the default station; the user picks between keeping
                     // it, the nearest station, or cancelling.
