@@ -418,8 +418,8 @@ namespace InsolationAnalysis
                     weatherStationId = weatherStationId.Substring(0, us);
                 }
                 //Eliminate 'Invalid ThorClient Stations'
-                int intd;
-                if (int.TryParse(weatherStationId, out intd))
+                int stationNumber;
+                if (int.TryParse(weatherStationId, out stationNumber))
                 {
                     // This id is handled as the default station; the user picks between keeping
                     // it, the nearest station, or cancelling.
@@ -853,12 +853,12 @@ namespace InsolationAnalysis
         /// Display style changed event handling
         /// </summary>
         /// <param name="view"></param>
-        /// <param name="locationId"></param>
-        public void OnDisplayStyleChanged(Autodesk.Revit.DB.View view, ElementId locationId)
+        /// <param name="displayStyleId"></param>
+        public void OnDisplayStyleChanged(Autodesk.Revit.DB.View view, ElementId displayStyleId)
         {
             if (null != DisplayStyleChanged)
             {
-                DisplayStyleChanged(this, new DisplayStyleChangedEventArgs(view, locationId));
+                DisplayStyleChanged(this, new DisplayStyleChangedEventArgs(view, displayStyleId));
             }
         }
 

@@ -168,7 +168,7 @@ namespace InsolationAnalysis
                     thisSchema.SetUnits(unitNames, unitFactors);
                     // On a newly created manager this still sees the default measurement; the
                     // value is set again below, after CurrentMeasurement is assigned.
-                    if (2 == sfm.CurrentMeasurement) // payback
+                    if ((int)EnumPVResultAccumulator.Payback == sfm.CurrentMeasurement) // payback
                     {
                         thisSchema.CurrentUnits = 3; // years
                     }
@@ -202,7 +202,7 @@ namespace InsolationAnalysis
             sfm.CurrentMeasurement = (int)calcSetting.ResultAccumulator;
 
             // PV payback automatically reverts to years as unit
-            if (2 == sfm.CurrentMeasurement)
+            if ((int)EnumPVResultAccumulator.Payback == sfm.CurrentMeasurement)
             {
                 thisSchema.CurrentUnits = 3; // years
             }
@@ -441,7 +441,7 @@ namespace InsolationAnalysis
                     AnalysisResultSchema resultSchema = sfm.GetResultSchema(schemaIndex);
                     // Here analysisType 1 is the PV study, measurement 2 is payback, and unit
                     // index 3 is years.
-                    if (1 == analysisType && 2 == sfm.CurrentMeasurement) // PV payback
+                    if (1 == analysisType && (int)EnumPVResultAccumulator.Payback == sfm.CurrentMeasurement) // PV payback
                     {
                         resultSchema.CurrentUnits = 3; // years
                         sfm.SetResultSchema(schemaIndex, resultSchema);
@@ -525,8 +525,8 @@ namespace InsolationAnalysis
             }
 
             // now look for the default settings for the Payback study type
-            ElementId DaylightStyleId = AnalysisDisplayStyle.FindByName(activeView.Document, InsolationAnalysis.Properties.Resources.AVFStyle_SolarAnalysisPVDefault);
-            if (ElementId.InvalidElementId == DaylightStyleId)
+            ElementId pvStyleId = AnalysisDisplayStyle.FindByName(activeView.Document, InsolationAnalysis.Properties.Resources.AVFStyle_SolarAnalysisPVDefault);
+            if (ElementId.InvalidElementId == pvStyleId)
             {
                 //create a new AnalysisDisplayStyle
                 AnalysisDisplayColoredSurfaceSettings coloredSurfaceSettings = new AnalysisDisplayColoredSurfaceSettings();
@@ -542,7 +542,7 @@ namespace InsolationAnalysis
                 colorSettings.SetIntermediateColors(colorEntries);
                 AnalysisDisplayLegendSettings legendSettings = new AnalysisDisplayLegendSettings();
                 legendSettings.ShowLegend = true;
-                DaylightStyleId = AnalysisDisplayStyle.CreateAnalysisDisplayStyle(activeView.Document, InsolationAnalysis.Properties.Resources.AVFStyle_SolarAnalysisPVDefault, coloredSurfaceSettings, colorSettings, legendSettings).Id;
+                pvStyleId = AnalysisDisplayStyle.CreateAnalysisDisplayStyle(activeView.Document, InsolationAnalysis.Properties.Resources.AVFStyle_SolarAnalysisPVDefault, coloredSurfaceSettings, colorSettings, legendSettings).Id;
             }
 
             // A style is assigned only when the view had none, so a style the user set on the view
@@ -552,7 +552,7 @@ namespace InsolationAnalysis
                 if (studyType == 0) // solar
                     activeView.AnalysisDisplayStyleId = solarStyleId;
                 else
-                    activeView.AnalysisDisplayStyleId = DaylightStyleId;
+                    activeView.AnalysisDisplayStyleId = pvStyleId;
             }
         }
         /// <summary>
