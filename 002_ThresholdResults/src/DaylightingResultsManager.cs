@@ -145,10 +145,10 @@ namespace ThresholdResults
                             // A floor that no longer exists in the document is skipped quietly,
                             // but the job still counts as processed, so the partial-download
                             // prompt does not fire for it.
-                            Floor levelZero = _revitDocument.GetElement(jobInfo.FloorId) as Floor;
-                            if (levelZero != null)
+                            Floor floor = _revitDocument.GetElement(jobInfo.FloorId) as Floor;
+                            if (floor != null)
                             {
-                                GetDaylightingResultsForLevel(jobUrl, levelZero, jobInfo.Version);
+                                GetDaylightingResultsForLevel(jobUrl, floor, jobInfo.Version);
                             }
 
                             jobInfo.PathProcessed = true;
@@ -1138,7 +1138,7 @@ namespace ThresholdResults
                 bool success = false;
                 if (AVFUtil.InitAVFDisplayForView(_revitDocument, spdView, _runJobsInfo.AnalysisType))
                 {
-                    foreach (Level levelZero in levelList)
+                    foreach (Level level in levelList)
                     {
                         switch (_runJobsInfo.AnalysisType)
                         {
@@ -1150,12 +1150,12 @@ namespace ThresholdResults
                             case AnalysisType.sDAinsight:
                                 // Success is sticky: once any level draws, the flag stays true,
                                 // even if later levels have no points.
-                                success = DisplayAVFLevelFor3d(levelZero, spdView, ref legendPoint) ? true : success;
+                                success = DisplayAVFLevelFor3d(level, spdView, ref legendPoint) ? true : success;
                                 break;
                             // Solar access results are drawn room by room even in 3D, which is why
                             // the plan method is used here.
                             case AnalysisType.SolarAccess:
-                                success = DisplayAVFLevelForPlan(levelZero, spdView, ref legendPoint) ? true : success;
+                                success = DisplayAVFLevelForPlan(level, spdView, ref legendPoint) ? true : success;
                                 break;
                         }
                     }
