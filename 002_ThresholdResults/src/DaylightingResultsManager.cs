@@ -1227,16 +1227,15 @@ namespace ThresholdResults
 
         /// <summary>
         /// Draws one level's floor-based result points and widens the shared legend point to cover
-        /// them. X and Y take the larger value, Z the smaller. Despite their names, minX and minY
-        /// hold maxima.
+        /// them. X and Y take the larger value, Z the smaller.
         /// </summary>
         private bool DisplayAVFLevelFor3d(Level level, View view, ref XYZ legendPt)
         {
-            double minX;
-            double minY;
-            minX = minY = int.MinValue;
-            double maxZ;
-            maxZ = int.MaxValue;
+            double maxX;
+            double maxY;
+            maxX = maxY = int.MinValue;
+            double minZ;
+            minZ = int.MaxValue;
 
             bool result = false;
             var resultPoints = _runJobsInfo.ResultsDataMgr.GetLevelFloorsResultPoints(level.Id, view);
@@ -1246,10 +1245,10 @@ namespace ThresholdResults
                 result = true;
                 AVFUtil.DisplayAVFLevelByFloor(_revitDocument, view, level, _runJobsInfo, resultPoints);
 
-                minX = resultPoints.Select(p => p.Location.X).Max() > legendPt.X ? resultPoints.Select(p => p.Location.X).Max() : legendPt.X;
-                minY = resultPoints.Select(p => p.Location.Y).Max() > legendPt.Y ? resultPoints.Select(p => p.Location.Y).Max() : legendPt.Y;
-                maxZ = resultPoints.Select(p => p.Location.Z).Min() < legendPt.Z ? resultPoints.Select(p => p.Location.Z).Min() : legendPt.Z;
-                legendPt = new XYZ(minX, minY, maxZ);
+                maxX = resultPoints.Select(p => p.Location.X).Max() > legendPt.X ? resultPoints.Select(p => p.Location.X).Max() : legendPt.X;
+                maxY = resultPoints.Select(p => p.Location.Y).Max() > legendPt.Y ? resultPoints.Select(p => p.Location.Y).Max() : legendPt.Y;
+                minZ = resultPoints.Select(p => p.Location.Z).Min() < legendPt.Z ? resultPoints.Select(p => p.Location.Z).Min() : legendPt.Z;
+                legendPt = new XYZ(maxX, maxY, minZ);
             }
             return result;
         }
