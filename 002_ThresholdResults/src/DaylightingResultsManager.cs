@@ -217,28 +217,28 @@ namespace ThresholdResults
                     {
                         RDALogger.LogMessage(RDALogger.MainLog, "**No Jobs transferred from Render Service", 1);
                         string mainInstruction = string.Format(Resources.UnableToReachRenderServiceForAny, runJobs.Count());
-                        TaskDialog noSdfMask = new TaskDialog(Resources.Title)
+                        TaskDialog noJobsDialog = new TaskDialog(Resources.Title)
                         {
                             TitleAutoPrefix = false,
                             MainInstruction = mainInstruction,
                             CommonButtons = TaskDialogCommonButtons.Ok
                         };
-                        noSdfMask.Show();
+                        noJobsDialog.Show();
                         return false;
                     }
                     else
                     {
                         RDALogger.LogMessage(RDALogger.MainLog, "**Some Jobs (" + processedPaths.ToString() + " of " + runJobs.Count().ToString() + ") not transferred from Render Service", 1);
                         string mainInstruction = string.Format(Resources.UnableToReachRenderServiceForAll, (runJobs.Count() - processedPaths), runJobs.Count());
-                        TaskDialog partialSdfMask = new TaskDialog(Resources.Title)
+                        TaskDialog partialJobsDialog = new TaskDialog(Resources.Title)
                         {
                             TitleAutoPrefix = false,
                             MainInstruction = mainInstruction,
                             CommonButtons = TaskDialogCommonButtons.Yes | TaskDialogCommonButtons.No
                         };
-                        var td = partialSdfMask.Show();
+                        var tdResult = partialJobsDialog.Show();
 
-                        if (td == TaskDialogResult.No)
+                        if (tdResult == TaskDialogResult.No)
                         {
                             return false;
                         }
@@ -1201,8 +1201,8 @@ namespace ThresholdResults
                         {
                             // A plan that shows no results for its level has its old overlay
                             // cleared, so results from an earlier run do not linger.
-                            var tempSa = SpatialFieldManager.GetSpatialFieldManager(viewPlan);
-                            if (tempSa != null)
+                            var fieldManager = SpatialFieldManager.GetSpatialFieldManager(viewPlan);
+                            if (fieldManager != null)
                             {
                                 AVFUtil.ClearAVFForView(viewPlan, true);
                             }
@@ -1443,7 +1443,7 @@ namespace ThresholdResults
 
             // The last argument, 3650, is passed to the result settings unchanged. Its meaning is
             // defined by SDAResultSettings.
-            SDAResultSettings results = new SDAResultSettings(_runJobsInfo.SDAPctHrThresh, _runJobsInfo.ASENumHrThresh, _runJobsInfo.ASEArPctThresh, 3650);
+            SDAResultSettings settings = new SDAResultSettings(_runJobsInfo.SDAPctHrThresh, _runJobsInfo.ASENumHrThresh, _runJobsInfo.ASEArPctThresh, 3650);
 
             // import data from url path
             uint totalEnviros;
@@ -1504,7 +1504,7 @@ namespace ThresholdResults
                     {
                         existingPoint = resultPoints[floorPtIndx] as AggregateSDAResultPoint;
                     }
-                    existingPoint.InitSettings(results);
+                    existingPoint.InitSettings(settings);
                     existingPoint.HoursAboveSDAThreshold += Convert.ToInt32(analysisDataSda[i].Val);
                     existingPoint.HoursAboveASEThreshold += Convert.ToInt32(analysisDataAse[i].Val);
                     // Simulated hours add up per job, so a point covered by two jobs counts both
@@ -1634,10 +1634,10 @@ namespace ThresholdResults
                         }
                         // The bit for each hour is overwritten, not ORed. A point seen again in a
                         // later job takes that job's result for every plane index it covers.
-                        for (int num = 0; num < numPlanes; num++)
+                        for (int planeNo = 0; planeNo < numPlanes; planeNo++)
                         {
-                            double val = GetIlluminanceValue(analysisData[num], row, col);
-                            newPoint.SetHour(num, (val > _runJobsInfo.SolarAccessIllumThreshold));
+                            double val = GetIlluminanceValue(analysisData[planeNo], row, col);
+                            newPoint.SetHour(planeNo, (val > _runJobsInfo.SolarAccessIllumThreshold));
                         }
                         if (floorPtIndx >= 0)
                         {
@@ -1763,7 +1763,7 @@ namespace ThresholdResults
         /// Returns the luminance of the named channel on plane index for every grid point on the
         /// floor. The loop order matches the position list, so the two lists line up by index.
         /// </summary>
-        private List<Double> GetDaylightingResultBySDFIndexForLevel(UInt32 index, string jobpathinfo, int ver, string planeIndex, Floor floor, AnalysisQuality jobQuality)
+        private List<Double> GetDaylightingResultBySDFIndexForLevel(UInt32 index, string jobpathinfo, int ver, string channelName, Floor floor, AnalysisQuality jobQuality)
         {
             RDALogger.LogMessage(RDALogger.MainLog, MethodBase.GetCurrentMethod().Name, 3);
             double time = 0;
@@ -1786,7 +1786,7 @@ namespace ThresholdResults
                 RDALogger.LogMessage(RDALogger.MainLog, "- " + planeCount.ToString() + " planes in SDF file", 4);
 
                 pointData = (SDFPlaneDataFloat3)SDFPlaneData.Make(file, file.Planes[index]["POSITION_XYZ_F"]);
-                analysisData = (SDFPlaneDataFloat3)SDFPlaneData.Make(file, file.Planes[index][planeIndex]);
+                analysisData = (SDFPlaneDataFloat3)SDFPlaneData.Make(file, file.Planes[index][channelName]);
                 resolution = file.GetPlaneResolution(index);
             }
             else
@@ -1812,7 +1812,7 @@ namespace ThresholdResults
                 RDALogger.LogMessage(RDALogger.MainLog, "-  Process EXR duration: " + (procTime / 1000.0).ToString("F2") + "s", 3);
 
                 pointData = (SDFPlaneDataFloat3)EXRPlaneData.Make(file2, file2.Planes[index]["position"]);
-                analysisData = (SDFPlaneDataFloat3)EXRPlaneData.Make(file2, file2.Planes[index][planeIndex]);
+                analysisData = (SDFPlaneDataFloat3)EXRPlaneData.Make(file2, file2.Planes[index][channelName]);
                 resolution = file2.GetPlaneResolution(index);
             }
             RDALogger.LogMessage(RDALogger.MainLog, "- Import successful", 3);
