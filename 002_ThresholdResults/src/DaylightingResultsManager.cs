@@ -434,8 +434,7 @@ namespace ThresholdResults
                 // threshold, the sDA-passing share replaces the passes-both share. For example,
                 // with a threshold of 10, a failing area of 8 and sDA passing at 60, the schedules
                 // receive 60.
-                double thresharea = percentBldgAreaFailingAse;
-                if (altPointsUse && thresharea <= _runJobsInfo.ASEArPctThresh)
+                if (altPointsUse && percentBldgAreaFailingAse <= _runJobsInfo.ASEArPctThresh)
                 {
                     percentBldgAreaPassingBoth = percentBldgAreaPassingSda;
                 }
@@ -481,7 +480,8 @@ namespace ThresholdResults
         /// </summary>
         public void DisplaySdaAseSummaryResults(int percentAreaRoomsSdaTwo, int percentAreaRoomsSdaThree, int percentBldgAreaFailingAse, int percentBldgAreaPassingBoth, int percentRoomAreasFailingASE, int percentBldgAreaPassingSda, int percentBldgAreaFailingAsePassingSda, bool warnNoRooms, out bool altPointsUse)
         {
-            RDALogger.LogMessage(RDALogger.MainLog, MethodBase.GetCurrentMethod().Name, 0); int sda2PtThresh = _runJobsInfo.SDA2PtThresh;
+            RDALogger.LogMessage(RDALogger.MainLog, MethodBase.GetCurrentMethod().Name, 0);
+            int sda2PtThresh = _runJobsInfo.SDA2PtThresh;
             int sda3PtThresh = _runJobsInfo.SDA3PtThresh;
             int aseArPctThresh = _runJobsInfo.ASEArPctThresh;
 
