@@ -128,26 +128,23 @@ namespace ThresholdResults
                             {
                                 if (null != fieldArray[i])
                                 {
-                                    // Indices 11, 12 and 13 are the percentVal fields in
+                                    // These are the percentVal fields of
                                     // RoomScheduleFields. They stay in the field array so the
                                     // lookup can find them, but they are never added as columns.
-                                    // If the enum is reordered, these literals must be changed to
-                                    // match.
-                                    if (i == 12 || i == 11 || i == 13)
+                                    if (i == (int)RoomScheduleFields.percentValASEFail || i == (int)RoomScheduleFields.percentValSDAPass || i == (int)RoomScheduleFields.percentValBothPass)
                                     {
                                         continue; // Skip the percentVal fields. We just needed them to calc and drive conditional formatting. 
                                     }
 
                                     ScheduleField newField = roomSchedule.Definition.AddField(fieldArray[i]);
 
-                                    // Indices 2 and 3 are number and area, and 4 is
+                                    // Column widths for number and area, and for
                                     // includeInDaylighting. Widths are in feet, the Revit internal
-                                    // length unit. These literals depend on the enum order, the
-                                    // same as the skip above.
-                                    if (i == 2 || i == 3)
+                                    // length unit.
+                                    if (i == (int)RoomScheduleFields.number || i == (int)RoomScheduleFields.area)
                                     { newField.GridColumnWidth = 0.06; }
 
-                                    if (i == 4)
+                                    if (i == (int)RoomScheduleFields.includeInDaylighting)
                                     { newField.GridColumnWidth = 0.07; }
 
                                     if (i == (int)RoomScheduleFields.level || i == (int)RoomScheduleFields.name)
