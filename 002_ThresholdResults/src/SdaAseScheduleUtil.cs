@@ -117,7 +117,7 @@ namespace ThresholdResults
                             SchedulableField[] fieldArray = this.GetRoomScheduleFields(schedulableFields);
                             // Filter id 0 is only a placeholder. If no field is named Level, the
                             // level filters below use this id.
-                            ScheduleFieldId levelId = new ScheduleFieldId(0);   // Initialize to something
+                            ScheduleFieldId levelFieldId = new ScheduleFieldId(0);   // Initialize to something
                             int arraySize = fieldArray.Count<SchedulableField>();
                             RDALogger.LogMessage(RDALogger.MainLog, "Adding " + arraySize.ToString() + " fields to schedule.", StackInsert.After);
 
@@ -156,7 +156,7 @@ namespace ThresholdResults
                                         // to the placeholder id.
                                         if (newField.GetName().CompareTo(Properties.Resources.Level) == 0)
                                         {
-                                            levelId = newField.FieldId;
+                                            levelFieldId = newField.FieldId;
                                         }
                                     }
                                     else if (i == (int)RoomScheduleFields.number || i == (int)RoomScheduleFields.includeInDaylighting || i == (int)RoomScheduleFields.pointsSDA || i == (int)RoomScheduleFields.pointsBoth || i == (int)RoomScheduleFields.failedASE)
@@ -213,11 +213,11 @@ namespace ThresholdResults
                                             RDALogger.LogMessage(RDALogger.MainLog, string.Format("{0} levelIds without results. Clipping level filter to 8 items", levelIds.Count<ElementId>()), StackInsert.After);
                                         }
 
-                                        foreach (ElementId levelId2 in levelIds.Take<ElementId>(8))
+                                        foreach (ElementId levelId in levelIds.Take<ElementId>(8))
                                         {
                                             // This element is fetched but not used.
-                                            Element anElement = this.revitDocument.GetElement(levelId2);
-                                            ScheduleFilter levelFilter = new ScheduleFilter(levelId, ScheduleFilterType.NotEqual, levelId2);
+                                            Element anElement = this.revitDocument.GetElement(levelId);
+                                            ScheduleFilter levelFilter = new ScheduleFilter(levelFieldId, ScheduleFilterType.NotEqual, levelId);
 
                                             if (roomSchedule.Definition.CanFilter() && roomSchedule.Definition.GetFilterCount() < 8)
                                             {
