@@ -84,7 +84,7 @@ namespace ThresholdResults
                                 // Parameters not found on the sample room leave null slots;
                                 // skipping them keeps index equal to the enum position, which the
                                 // formatting below relies on.
-                                if ((SchedulableField)null != schedulableRoomFields[index])
+                                if (null != schedulableRoomFields[index])
                                 {
                                     ScheduleField newScheduleField = ViewDDS.Definition.AddField(schedulableRoomFields[index]);
 
