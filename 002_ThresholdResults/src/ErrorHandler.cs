@@ -37,9 +37,9 @@ namespace ThresholdResults
         private TaskDialogCommonButtons errorButtons;
         private TaskDialogResult errorDefaultButton;
 
-        public ErrorHandler(string titl = "")
+        public ErrorHandler(string title = "")
         {
-            this.errorTitle = string.IsNullOrEmpty(titl) ? Properties.Resources.Title : titl;
+            this.errorTitle = string.IsNullOrEmpty(title) ? Properties.Resources.Title : title;
             this.errorMainInstruction = string.Empty;
             this.errorMainContent = string.Empty;
             this.errorItems = new List<string>();
