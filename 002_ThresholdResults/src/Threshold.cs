@@ -431,17 +431,17 @@ namespace ThresholdResults
   /// </summary>
   public class WarningSwallower : IFailuresPreprocessor
   {
-    public FailureProcessingResult PreprocessFailures(FailuresAccessor a)
+    public FailureProcessingResult PreprocessFailures(FailuresAccessor failuresAccessor)
     {
-      IList<FailureMessageAccessor> failures = a.GetFailureMessages();
+      IList<FailureMessageAccessor> failures = failuresAccessor.GetFailureMessages();
 
       foreach (FailureMessageAccessor f in failures)
       {
         FailureDefinitionId id = f.GetFailureDefinitionId();
         // The severity comes from the accessor as a whole, not from the single message f.
-        if (a.GetSeverity() == FailureSeverity.Warning)
+        if (failuresAccessor.GetSeverity() == FailureSeverity.Warning)
         {
-          a.DeleteWarning(f);
+          failuresAccessor.DeleteWarning(f);
         }
         else
         {
