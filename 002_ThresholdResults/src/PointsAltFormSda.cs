@@ -44,7 +44,7 @@ namespace ThresholdResults
             int thresholdSdaTwoPoints = 55, int thresholdSdaThreePoints = 75, int thresholdBldgAseFail = 20)
         {
             SetBldgSdaPassLabel(pctAreaBldgMeetingSDATxt, pctBldgAreaPassingSda);
-            SetBldggAseFailLabel(pctAreaBldgFailingASETxt, pctBldgAreaFailingAse);
+            SetBldgAseFailLabel(pctAreaBldgFailingASETxt, pctBldgAreaFailingAse);
 
             // The out parameter must be set on every path. Hiding the label keeps an earlier award
             // from showing when no tier is met.
@@ -99,7 +99,7 @@ namespace ThresholdResults
         /// <summary>
         /// The int percentages widen to double here, and the resource string supplies the format.
         /// </summary>
-        private void SetBldggAseFailLabel(Label label, double resultVal)
+        private void SetBldgAseFailLabel(Label label, double resultVal)
         {
             label.Text = string.Format(Resources.PercentBuildingAreaFailingASE, resultVal);
         }
