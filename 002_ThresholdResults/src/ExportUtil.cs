@@ -48,14 +48,14 @@ namespace ThresholdResults
 
             // The indexer throws if the analysis type has no display name in the map; a non-empty
             // user run name replaces the display name.
-            string path = AnalysisUtil.AnalysisTypeDisplayNameMap[runJobsInfo.AnalysisType];
+            string runName = AnalysisUtil.AnalysisTypeDisplayNameMap[runJobsInfo.AnalysisType];
 
             if (!string.IsNullOrEmpty(runJobsInfo.UserRunName))
-                path = runJobsInfo.UserRunName;
+                runName = runJobsInfo.UserRunName;
 
             // The start time gives the file stamp as year, month, day, underscore, hour, minute:
             // for example, 2:05 PM on 3 Jan 2024 becomes 240103_1405.
-            LARResultFileMgr.SaveLARResultFile(larResults,path,string.Format("{0:yyMMdd_HHmm}", runJobsInfo.AnalysisStartTime), userDir);
+            LARResultFileMgr.SaveLARResultFile(larResults,runName,string.Format("{0:yyMMdd_HHmm}", runJobsInfo.AnalysisStartTime), userDir);
         }
 
         /// <summary>
@@ -184,12 +184,12 @@ namespace ThresholdResults
                 }
             }
 
-            string path = AnalysisUtil.AnalysisTypeDisplayNameMap[runJobsInfo.AnalysisType];
+            string runName = AnalysisUtil.AnalysisTypeDisplayNameMap[runJobsInfo.AnalysisType];
 
             if (!string.IsNullOrEmpty(runJobsInfo.UserRunName))
-                path = runJobsInfo.UserRunName;
+                runName = runJobsInfo.UserRunName;
 
-            LARInfoFileMgr.SaveLARInfoFile(larInfo, path, string.Format("{0:yyMMdd_HHmm}", runJobsInfo.AnalysisStartTime), userDir);
+            LARInfoFileMgr.SaveLARInfoFile(larInfo, runName, string.Format("{0:yyMMdd_HHmm}", runJobsInfo.AnalysisStartTime), userDir);
         }
 
         #region Utility methods for dealing with *separate CSV files*
