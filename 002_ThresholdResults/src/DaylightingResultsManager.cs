@@ -145,10 +145,10 @@ namespace ThresholdResults
                             // A floor that no longer exists in the document is skipped quietly,
                             // but the job still counts as processed, so the partial-download
                             // prompt does not fire for it.
-                            Floor levelZero = _revitDocument.GetElement(jobInfo.FloorId) as Floor;
-                            if (levelZero != null)
+                            Floor floor = _revitDocument.GetElement(jobInfo.FloorId) as Floor;
+                            if (floor != null)
                             {
-                                GetDaylightingResultsForLevel(jobUrl, levelZero, jobInfo.Version);
+                                GetDaylightingResultsForLevel(jobUrl, floor, jobInfo.Version);
                             }
 
                             jobInfo.PathProcessed = true;
@@ -217,28 +217,28 @@ namespace ThresholdResults
                     {
                         RDALogger.LogMessage(RDALogger.MainLog, "**No Jobs transferred from Render Service", 1);
                         string mainInstruction = string.Format(Resources.UnableToReachRenderServiceForAny, runJobs.Count());
-                        TaskDialog noSdfMask = new TaskDialog(Resources.Title)
+                        TaskDialog noJobsDialog = new TaskDialog(Resources.Title)
                         {
                             TitleAutoPrefix = false,
                             MainInstruction = mainInstruction,
                             CommonButtons = TaskDialogCommonButtons.Ok
                         };
-                        noSdfMask.Show();
+                        noJobsDialog.Show();
                         return false;
                     }
                     else
                     {
                         RDALogger.LogMessage(RDALogger.MainLog, "**Some Jobs (" + processedPaths.ToString() + " of " + runJobs.Count().ToString() + ") not transferred from Render Service", 1);
                         string mainInstruction = string.Format(Resources.UnableToReachRenderServiceForAll, (runJobs.Count() - processedPaths), runJobs.Count());
-                        TaskDialog partialSdfMask = new TaskDialog(Resources.Title)
+                        TaskDialog partialJobsDialog = new TaskDialog(Resources.Title)
                         {
                             TitleAutoPrefix = false,
                             MainInstruction = mainInstruction,
                             CommonButtons = TaskDialogCommonButtons.Yes | TaskDialogCommonButtons.No
                         };
-                        var td = partialSdfMask.Show();
+                        var tdResult = partialJobsDialog.Show();
 
-                        if (td == TaskDialogResult.No)
+                        if (tdResult == TaskDialogResult.No)
                         {
                             return false;
                         }
@@ -434,8 +434,7 @@ namespace ThresholdResults
                 // threshold, the sDA-passing share replaces the passes-both share. For example,
                 // with a threshold of 10, a failing area of 8 and sDA passing at 60, the schedules
                 // receive 60.
-                double thresharea = percentBldgAreaFailingAse;
-                if (altPointsUse && thresharea <= _runJobsInfo.ASEArPctThresh)
+                if (altPointsUse && percentBldgAreaFailingAse <= _runJobsInfo.ASEArPctThresh)
                 {
                     percentBldgAreaPassingBoth = percentBldgAreaPassingSda;
                 }
@@ -481,7 +480,8 @@ namespace ThresholdResults
         /// </summary>
         public void DisplaySdaAseSummaryResults(int percentAreaRoomsSdaTwo, int percentAreaRoomsSdaThree, int percentBldgAreaFailingAse, int percentBldgAreaPassingBoth, int percentRoomAreasFailingASE, int percentBldgAreaPassingSda, int percentBldgAreaFailingAsePassingSda, bool warnNoRooms, out bool altPointsUse)
         {
-            RDALogger.LogMessage(RDALogger.MainLog, MethodBase.GetCurrentMethod().Name, 0); int sda2PtThresh = _runJobsInfo.SDA2PtThresh;
+            RDALogger.LogMessage(RDALogger.MainLog, MethodBase.GetCurrentMethod().Name, 0);
+            int sda2PtThresh = _runJobsInfo.SDA2PtThresh;
             int sda3PtThresh = _runJobsInfo.SDA3PtThresh;
             int aseArPctThresh = _runJobsInfo.ASEArPctThresh;
 
@@ -1138,7 +1138,7 @@ namespace ThresholdResults
                 bool success = false;
                 if (AVFUtil.InitAVFDisplayForView(_revitDocument, spdView, _runJobsInfo.AnalysisType))
                 {
-                    foreach (Level levelZero in levelList)
+                    foreach (Level level in levelList)
                     {
                         switch (_runJobsInfo.AnalysisType)
                         {
@@ -1150,12 +1150,12 @@ namespace ThresholdResults
                             case AnalysisType.sDAinsight:
                                 // Success is sticky: once any level draws, the flag stays true,
                                 // even if later levels have no points.
-                                success = DisplayAVFLevelFor3d(levelZero, spdView, ref legendPoint) ? true : success;
+                                success = DisplayAVFLevelFor3d(level, spdView, ref legendPoint) ? true : success;
                                 break;
                             // Solar access results are drawn room by room even in 3D, which is why
                             // the plan method is used here.
                             case AnalysisType.SolarAccess:
-                                success = DisplayAVFLevelForPlan(levelZero, spdView, ref legendPoint) ? true : success;
+                                success = DisplayAVFLevelForPlan(level, spdView, ref legendPoint) ? true : success;
                                 break;
                         }
                     }
@@ -1201,8 +1201,8 @@ namespace ThresholdResults
                         {
                             // A plan that shows no results for its level has its old overlay
                             // cleared, so results from an earlier run do not linger.
-                            var tempSa = SpatialFieldManager.GetSpatialFieldManager(viewPlan);
-                            if (tempSa != null)
+                            var fieldManager = SpatialFieldManager.GetSpatialFieldManager(viewPlan);
+                            if (fieldManager != null)
                             {
                                 AVFUtil.ClearAVFForView(viewPlan, true);
                             }
@@ -1227,16 +1227,15 @@ namespace ThresholdResults
 
         /// <summary>
         /// Draws one level's floor-based result points and widens the shared legend point to cover
-        /// them. X and Y take the larger value, Z the smaller. Despite their names, minX and minY
-        /// hold maxima.
+        /// them. X and Y take the larger value, Z the smaller.
         /// </summary>
         private bool DisplayAVFLevelFor3d(Level level, View view, ref XYZ legendPt)
         {
-            double minX;
-            double minY;
-            minX = minY = int.MinValue;
-            double maxZ;
-            maxZ = int.MaxValue;
+            double maxX;
+            double maxY;
+            maxX = maxY = int.MinValue;
+            double minZ;
+            minZ = int.MaxValue;
 
             bool result = false;
             var resultPoints = _runJobsInfo.ResultsDataMgr.GetLevelFloorsResultPoints(level.Id, view);
@@ -1246,10 +1245,10 @@ namespace ThresholdResults
                 result = true;
                 AVFUtil.DisplayAVFLevelByFloor(_revitDocument, view, level, _runJobsInfo, resultPoints);
 
-                minX = resultPoints.Select(p => p.Location.X).Max() > legendPt.X ? resultPoints.Select(p => p.Location.X).Max() : legendPt.X;
-                minY = resultPoints.Select(p => p.Location.Y).Max() > legendPt.Y ? resultPoints.Select(p => p.Location.Y).Max() : legendPt.Y;
-                maxZ = resultPoints.Select(p => p.Location.Z).Min() < legendPt.Z ? resultPoints.Select(p => p.Location.Z).Min() : legendPt.Z;
-                legendPt = new XYZ(minX, minY, maxZ);
+                maxX = resultPoints.Select(p => p.Location.X).Max() > legendPt.X ? resultPoints.Select(p => p.Location.X).Max() : legendPt.X;
+                maxY = resultPoints.Select(p => p.Location.Y).Max() > legendPt.Y ? resultPoints.Select(p => p.Location.Y).Max() : legendPt.Y;
+                minZ = resultPoints.Select(p => p.Location.Z).Min() < legendPt.Z ? resultPoints.Select(p => p.Location.Z).Min() : legendPt.Z;
+                legendPt = new XYZ(maxX, maxY, minZ);
             }
             return result;
         }
@@ -1444,7 +1443,7 @@ namespace ThresholdResults
 
             // The last argument, 3650, is passed to the result settings unchanged. Its meaning is
             // defined by SDAResultSettings.
-            SDAResultSettings results = new SDAResultSettings(_runJobsInfo.SDAPctHrThresh, _runJobsInfo.ASENumHrThresh, _runJobsInfo.ASEArPctThresh, 3650);
+            SDAResultSettings settings = new SDAResultSettings(_runJobsInfo.SDAPctHrThresh, _runJobsInfo.ASENumHrThresh, _runJobsInfo.ASEArPctThresh, 3650);
 
             // import data from url path
             uint totalEnviros;
@@ -1505,7 +1504,7 @@ namespace ThresholdResults
                     {
                         existingPoint = resultPoints[floorPtIndx] as AggregateSDAResultPoint;
                     }
-                    existingPoint.InitSettings(results);
+                    existingPoint.InitSettings(settings);
                     existingPoint.HoursAboveSDAThreshold += Convert.ToInt32(analysisDataSda[i].Val);
                     existingPoint.HoursAboveASEThreshold += Convert.ToInt32(analysisDataAse[i].Val);
                     // Simulated hours add up per job, so a point covered by two jobs counts both
@@ -1635,10 +1634,10 @@ namespace ThresholdResults
                         }
                         // The bit for each hour is overwritten, not ORed. A point seen again in a
                         // later job takes that job's result for every plane index it covers.
-                        for (int num = 0; num < numPlanes; num++)
+                        for (int planeNo = 0; planeNo < numPlanes; planeNo++)
                         {
-                            double val = GetIlluminanceValue(analysisData[num], row, col);
-                            newPoint.SetHour(num, (val > _runJobsInfo.SolarAccessIllumThreshold));
+                            double val = GetIlluminanceValue(analysisData[planeNo], row, col);
+                            newPoint.SetHour(planeNo, (val > _runJobsInfo.SolarAccessIllumThreshold));
                         }
                         if (floorPtIndx >= 0)
                         {
@@ -1764,7 +1763,7 @@ namespace ThresholdResults
         /// Returns the luminance of the named channel on plane index for every grid point on the
         /// floor. The loop order matches the position list, so the two lists line up by index.
         /// </summary>
-        private List<Double> GetDaylightingResultBySDFIndexForLevel(UInt32 index, string jobpathinfo, int ver, string planeIndex, Floor floor, AnalysisQuality jobQuality)
+        private List<Double> GetDaylightingResultBySDFIndexForLevel(UInt32 index, string jobpathinfo, int ver, string channelName, Floor floor, AnalysisQuality jobQuality)
         {
             RDALogger.LogMessage(RDALogger.MainLog, MethodBase.GetCurrentMethod().Name, 3);
             double time = 0;
@@ -1787,7 +1786,7 @@ namespace ThresholdResults
                 RDALogger.LogMessage(RDALogger.MainLog, "- " + planeCount.ToString() + " planes in SDF file", 4);
 
                 pointData = (SDFPlaneDataFloat3)SDFPlaneData.Make(file, file.Planes[index]["POSITION_XYZ_F"]);
-                analysisData = (SDFPlaneDataFloat3)SDFPlaneData.Make(file, file.Planes[index][planeIndex]);
+                analysisData = (SDFPlaneDataFloat3)SDFPlaneData.Make(file, file.Planes[index][channelName]);
                 resolution = file.GetPlaneResolution(index);
             }
             else
@@ -1813,7 +1812,7 @@ namespace ThresholdResults
                 RDALogger.LogMessage(RDALogger.MainLog, "-  Process EXR duration: " + (procTime / 1000.0).ToString("F2") + "s", 3);
 
                 pointData = (SDFPlaneDataFloat3)EXRPlaneData.Make(file2, file2.Planes[index]["position"]);
-                analysisData = (SDFPlaneDataFloat3)EXRPlaneData.Make(file2, file2.Planes[index][planeIndex]);
+                analysisData = (SDFPlaneDataFloat3)EXRPlaneData.Make(file2, file2.Planes[index][channelName]);
                 resolution = file2.GetPlaneResolution(index);
             }
             RDALogger.LogMessage(RDALogger.MainLog, "- Import successful", 3);

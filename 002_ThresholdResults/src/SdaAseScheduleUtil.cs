@@ -117,7 +117,7 @@ namespace ThresholdResults
                             SchedulableField[] fieldArray = this.GetRoomScheduleFields(schedulableFields);
                             // Filter id 0 is only a placeholder. If no field is named Level, the
                             // level filters below use this id.
-                            ScheduleFieldId levelId = new ScheduleFieldId(0);   // Initialize to something
+                            ScheduleFieldId levelFieldId = new ScheduleFieldId(0);   // Initialize to something
                             int arraySize = fieldArray.Count<SchedulableField>();
                             RDALogger.LogMessage(RDALogger.MainLog, "Adding " + arraySize.ToString() + " fields to schedule.", StackInsert.After);
 
@@ -128,26 +128,23 @@ namespace ThresholdResults
                             {
                                 if (null != fieldArray[i])
                                 {
-                                    // Indices 11, 12 and 13 are the percentVal fields in
+                                    // These are the percentVal fields of
                                     // RoomScheduleFields. They stay in the field array so the
                                     // lookup can find them, but they are never added as columns.
-                                    // If the enum is reordered, these literals must be changed to
-                                    // match.
-                                    if (i == 12 || i == 11 || i == 13)
+                                    if (i == (int)RoomScheduleFields.percentValASEFail || i == (int)RoomScheduleFields.percentValSDAPass || i == (int)RoomScheduleFields.percentValBothPass)
                                     {
                                         continue; // Skip the percentVal fields. We just needed them to calc and drive conditional formatting. 
                                     }
 
                                     ScheduleField newField = roomSchedule.Definition.AddField(fieldArray[i]);
 
-                                    // Indices 2 and 3 are number and area, and 4 is
+                                    // Column widths for number and area, and for
                                     // includeInDaylighting. Widths are in feet, the Revit internal
-                                    // length unit. These literals depend on the enum order, the
-                                    // same as the skip above.
-                                    if (i == 2 || i == 3)
+                                    // length unit.
+                                    if (i == (int)RoomScheduleFields.number || i == (int)RoomScheduleFields.area)
                                     { newField.GridColumnWidth = 0.06; }
 
-                                    if (i == 4)
+                                    if (i == (int)RoomScheduleFields.includeInDaylighting)
                                     { newField.GridColumnWidth = 0.07; }
 
                                     if (i == (int)RoomScheduleFields.level || i == (int)RoomScheduleFields.name)
@@ -159,7 +156,7 @@ namespace ThresholdResults
                                         // to the placeholder id.
                                         if (newField.GetName().CompareTo(Properties.Resources.Level) == 0)
                                         {
-                                            levelId = newField.FieldId;
+                                            levelFieldId = newField.FieldId;
                                         }
                                     }
                                     else if (i == (int)RoomScheduleFields.number || i == (int)RoomScheduleFields.includeInDaylighting || i == (int)RoomScheduleFields.pointsSDA || i == (int)RoomScheduleFields.pointsBoth || i == (int)RoomScheduleFields.failedASE)
@@ -216,11 +213,11 @@ namespace ThresholdResults
                                             RDALogger.LogMessage(RDALogger.MainLog, string.Format("{0} levelIds without results. Clipping level filter to 8 items", levelIds.Count<ElementId>()), StackInsert.After);
                                         }
 
-                                        foreach (ElementId levelId2 in levelIds.Take<ElementId>(8))
+                                        foreach (ElementId levelId in levelIds.Take<ElementId>(8))
                                         {
                                             // This element is fetched but not used.
-                                            Element anElement = this.revitDocument.GetElement(levelId2);
-                                            ScheduleFilter levelFilter = new ScheduleFilter(levelId, ScheduleFilterType.NotEqual, levelId2);
+                                            Element anElement = this.revitDocument.GetElement(levelId);
+                                            ScheduleFilter levelFilter = new ScheduleFilter(levelFieldId, ScheduleFilterType.NotEqual, levelId);
 
                                             if (roomSchedule.Definition.CanFilter() && roomSchedule.Definition.GetFilterCount() < 8)
                                             {
